@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// There are no members, so attaching this adds no behaviour.
+/// </summary>
+public class ScreenOverlayControl : MonoBehaviour {
+}
