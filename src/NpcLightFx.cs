@@ -157,7 +157,7 @@ public class NpcLightFx : MonoBehaviour
 			// lights alone.
 			StartCoroutine(lightsOff());
 		}
-		else if (scontrol.engineState == NpcCarSound.EngineState.Off || scontrol.engineState == NpcCarSound.EngineState.None)
+		else if (scontrol.engineState == NpcCarSound.EngineState.Off || scontrol.engineState == NpcCarSound.EngineState.Undifined)
 		{
 			// Checks isOn first so the meshes are switched off once rather than every frame while
 			// the engine is off.

@@ -1,0 +1,188 @@
+// The program: does the engine host's part. It registers the scenes, starts the first one, reads one
+// typed command a line and runs the frame loop in simulated time, printing what changed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+	public sealed class Options
+	{
+		public string Scene = "teaser";
+		public string Data = Path.Combine(Directory.GetCurrentDirectory(), "data");
+		public int Width = 1280, Height = 720;
+		public SystemLanguage Language = SystemLanguage.English;
+		public int Memory = 2048;
+
+		public static Options Parse(string[] args)
+		{
+			var o = new Options();
+			for (int i = 0; i + 1 < args.Length; i += 2)
+			{
+				string v = args[i + 1];
+				switch (args[i])
+				{
+					case "--scene": o.Scene = v; break;
+					case "--data": o.Data = Path.GetFullPath(v); break;
+					case "--screen": var wh = v.Split('x'); o.Width = int.Parse(wh[0]); o.Height = int.Parse(wh[1]); break;
+					case "--lang": o.Language = Enum.Parse<SystemLanguage>(v, true); break;
+					case "--memory": o.Memory = int.Parse(v); break;
+					default: throw new ArgumentException("unknown option " + args[i]);
+				}
+			}
+			return o;
+		}
+	}
+
+	/// <summary>One run of the game: the scenes, the loop and the typed commands.</summary>
+	public sealed class Session
+	{
+		List<string> lastState = new List<string>();
+
+		public Session(Options o, TextWriter output = null)
+		{
+			Engine.Out = output ?? Console.Out;
+			Application.persistentDataPath = o.Data;
+			Application.systemLanguage = o.Language;
+			Screen.width = o.Width; Screen.height = o.Height;
+			SystemInfo.systemMemorySize = o.Memory;
+			Engine.Reset();
+			Kit.RegisterCommonAssets();
+			StartupScenes.Register();
+			Engine.LoadScene(o.Scene);
+			Engine.Step();
+			lastState = State();
+		}
+
+		public bool Over { get { return Engine.QuitRequested; } }
+
+		/// <summary>Runs one typed command; returns false for an unknown one.</summary>
+		public bool Do(string line)
+		{
+			var a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (a.Length == 0 || a[0].StartsWith("#")) return true;
+			switch (a[0])
+			{
+				case "wait": Engine.Run(F(a, 1, 1f)); break;
+				case "step": for (int i = 0, n = (int)F(a, 1, 1); i < n; i++) Engine.Step(); break;
+				case "tap": if (!Target(a, out var p)) return false; Tap(p); break;
+				case "tapat": Tap(new Vector2(F(a, 1, 0), F(a, 2, 0))); break;
+				case "hold": if (!Target(a, out p)) return false; Hold(p, F(a, 2, 1f)); break;
+				case "drag": if (!Target(a, out p)) return false; Drag(p, new Vector2(F(a, 2, 0), F(a, 3, 0)), F(a, 4, 0.5f)); break;
+				case "key": Key(a.Length > 1 ? a[1] : "", F(a, 2, 0)); break;
+				case "tilt": Input.acceleration = new Vector3(F(a, 1, 0), F(a, 2, 0), F(a, 3, -1)); Engine.Step(); break;
+				case "axis": Input.SetAxis(a.Length > 1 ? a[1] : "", F(a, 2, 0)); Engine.Step(); break;
+				case "screen": Engine.Out.WriteLine(Listing()); return true;
+				case "prefs": foreach (var kv in PlayerPrefs.All) Engine.Out.WriteLine("  " + kv.Key + " = " + kv.Value); return true;
+				case "quit": Application.Quit(); return true;
+				case "help": Engine.Out.WriteLine(Help); return true;
+				default: Engine.Out.WriteLine("unknown command: " + a[0] + " (help lists them)"); return false;
+			}
+			Changes();
+			return true;
+		}
+
+		public const string Help = "commands: wait S | step N | tap NAME | tapat X Y | hold NAME S | drag NAME DX DY [S] | key KEY [S] | tilt X Y Z | axis NAME V | screen | prefs | quit";
+
+		static float F(string[] a, int i, float d) { return a.Length > i ? float.Parse(a[i], CultureInfo.InvariantCulture) : d; }
+
+		/// <summary>The centre of the named element's screen rect (the first active one of that name).</summary>
+		bool Target(string[] a, out Vector2 p)
+		{
+			p = Vector2.zero;
+			string name = a.Length > 1 ? a[1] : "";
+			var el = Engine.Objects.Where(g => g.name == name || Path(g) == name || Path(g).EndsWith("/" + name))
+				.Select(g => g.GetComponent<GUIElement>()).FirstOrDefault(e => e != null && e.enabled)
+				?? Engine.Objects.Where(g => g.name == name).Select(g => g.GetComponent<GUIElement>()).FirstOrDefault(e => e != null);
+			if (el == null) { Engine.Out.WriteLine("no element named " + name + " on screen"); return false; }
+			p = el.GetScreenRect().center;
+			return true;
+		}
+
+		static string Path(GameObject g) { return g.transform.parent == null ? g.name : Path(g.transform.parent.gameObject) + "/" + g.name; }
+
+		static void Tap(Vector2 p)
+		{
+			Input.SetTouch(0, p, TouchPhase.Began); Engine.Step();
+			Input.SetTouch(0, p, TouchPhase.Ended); Engine.Step();
+		}
+
+		static void Hold(Vector2 p, float seconds)
+		{
+			Input.SetTouch(1, p, TouchPhase.Began); Engine.Step();
+			for (float t = 0; t < seconds; t += Engine.FrameTime) { Input.SetTouch(1, p, TouchPhase.Stationary); Engine.Step(); }
+			Input.SetTouch(1, p, TouchPhase.Ended); Engine.Step();
+		}
+
+		static void Drag(Vector2 from, Vector2 by, float seconds)
+		{
+			int n = Math.Max(1, (int)(seconds / Engine.FrameTime));
+			Input.SetTouch(0, from, TouchPhase.Began); Engine.Step();
+			for (int i = 1; i <= n; i++) { Input.SetTouch(0, from + by * ((float)i / n), TouchPhase.Moved); Input.SetAxis("Mouse Y", by.y / n); Engine.Step(); }
+			Input.SetAxis("Mouse Y", 0);
+			Input.SetTouch(0, from + by, TouchPhase.Ended); Engine.Step();
+		}
+
+		static void Key(string name, float seconds)
+		{
+			if (!Enum.TryParse<KeyCode>(name, true, out var k) && !Enum.TryParse("Alpha" + name, out k)) { Engine.Out.WriteLine("no key " + name); return; }
+			Input.PressKey(k); Engine.Step();
+			for (float t = 0; t < seconds; t += Engine.FrameTime) Engine.Step();
+			Input.ReleaseKey(k); Engine.Step();
+		}
+
+		/// <summary>What the screen shows: visible texts and textures with their screen rects, then GUI draws.</summary>
+		public static string Listing()
+		{
+			var lines = new List<string> { "scene " + Application.loadedLevelName + ", time " + Time.timeSinceLevelLoad.ToString("0.00", CultureInfo.InvariantCulture) + " s" };
+			foreach (var g in Engine.Objects)
+			{
+				var text = g.GetComponent<GUIText>();
+				if (text != null && text.enabled && text.text.Length > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
+				var tex = g.GetComponent<GUITexture>();
+				if (tex != null && tex.enabled && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()));
+			}
+			foreach (var d in GUI.Draws) lines.Add("  " + d);
+			return string.Join("\n", lines);
+		}
+
+		static string R(Rect r) { return string.Format(CultureInfo.InvariantCulture, "[{0:0},{1:0} {2:0}x{3:0}]", r.x, r.y, r.width, r.height); }
+
+		/// <summary>The visible texts and textures by name, to tell what a command changed.</summary>
+		static List<string> State()
+		{
+			var s = new List<string>();
+			foreach (var g in Engine.Objects)
+			{
+				var text = g.GetComponent<GUIText>();
+				if (text != null && text.enabled && text.text.Length > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
+				var tex = g.GetComponent<GUITexture>();
+				if (tex != null && tex.enabled && tex.color.a > 0) s.Add("texture " + g.name);
+			}
+			return s;
+		}
+
+		void Changes()
+		{
+			var now = State();
+			foreach (var l in lastState.Except(now).Distinct()) Engine.Out.WriteLine("- " + l);
+			foreach (var l in now.Except(lastState).Distinct()) Engine.Out.WriteLine("+ " + l);
+			lastState = now;
+		}
+
+		public static int Main(string[] args)
+		{
+			Options o;
+			try { o = Options.Parse(args); }
+			catch (Exception e) { Console.Error.WriteLine(e.Message + "\noptions: --scene NAME --data DIR --screen WxH --lang LANGUAGE --memory MB"); return 2; }
+			var s = new Session(o);
+			Console.WriteLine(Help);
+			string line;
+			while (!s.Over && (line = Console.ReadLine()) != null) s.Do(line);
+			return 0;
+		}
+	}
+}

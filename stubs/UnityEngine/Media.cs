@@ -1,0 +1,273 @@
+// Stand-in for the engine's audio, rendering and web parts: AudioSource/AudioClip with a play position that
+// advances with the loop, Renderer, Light, Camera, Animation, ParticleSystem and lightmaps that keep what
+// is set on them (nothing is drawn), and WWW doing a real HTTP GET.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object
+	{
+		float[] data = new float[0];
+		public int samples { get; private set; }
+		public int channels { get; private set; } = 1;
+		public int frequency { get; private set; } = 44100;
+		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
+		}
+		public bool SetData(float[] values, int offsetSamples) { Array.Copy(values, 0, data, offsetSamples * channels, Math.Min(values.Length, data.Length - offsetSamples * channels)); return true; }
+		public bool GetData(float[] values, int offsetSamples) { Array.Copy(data, offsetSamples * channels, values, 0, Math.Min(values.Length, data.Length - offsetSamples * channels)); return true; }
+		internal float Sample(int index, int channel) { return index >= 0 && index < samples ? data[index * channels + Math.Min(channel, channels - 1)] : 0f; }
+	}
+
+	/// <summary>Plays in real (unscaled) loop time: the play position follows Time.realtimeSinceStartup.</summary>
+	public sealed class AudioSource : Behaviour
+	{
+		AudioClip current;
+		float startedAt, pausedPosition = -1;
+		bool playing;
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake = true;
+		public float minDistance = 1f, maxDistance = 500f, panLevel = 1f, spread, dopplerLevel = 1f, priority = 128;
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (!playing || current == null) return false;
+				if (!loop && Elapsed() >= current.length) playing = false;
+				return playing;
+			}
+		}
+		float Elapsed() { return (Time.realtimeSinceStartup - startedAt) * Math.Abs(pitch); }
+		public float time
+		{
+			get { if (current == null) return 0f; if (!isPlaying) return pausedPosition > 0 ? pausedPosition : 0f; float e = Elapsed(); return loop && current.length > 0 ? e % current.length : e; }
+			set { startedAt = Time.realtimeSinceStartup - value / Math.Max(0.0001f, Math.Abs(pitch)); }
+		}
+		public int timeSamples { get { return current == null ? 0 : (int)(time * current.frequency); } }
+
+		public void Play() { current = clip; playing = current != null; startedAt = Time.realtimeSinceStartup; pausedPosition = -1; }
+		public void Play(ulong delay) { Play(); }
+		public void Stop() { playing = false; pausedPosition = -1; }
+		public void Pause() { if (isPlaying) { pausedPosition = time; playing = false; } }
+		public void UnPause() { if (pausedPosition >= 0) { playing = true; time = pausedPosition; pausedPosition = -1; } }
+		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Engine.Print("[sound] " + name + ": " + c.name); }
+
+		/// <summary>The samples being played now, the newest last, scaled by volume and the listener.</summary>
+		public void GetOutputData(float[] samples, int channel)
+		{
+			bool on = isPlaying && !mute;
+			int pos = timeSamples;
+			for (int i = 0; i < samples.Length; i++)
+			{
+				int idx = pos - samples.Length + 1 + i;
+				if (on && loop && current.samples > 0) idx = ((idx % current.samples) + current.samples) % current.samples;
+				samples[i] = on ? current.Sample(idx, channel) * volume * AudioListener.volume : 0f;
+			}
+		}
+	}
+
+	public static class AudioListener
+	{
+		public static float volume = 1f;
+		public static bool pause;
+	}
+
+	public class Renderer : Component
+	{
+		Material[] mats = new Material[0];
+		bool own;
+		public bool enabled = true;
+		public bool castShadows = true, receiveShadows = true;
+		public int lightmapIndex = -1;
+		public Vector4 lightmapTilingOffset;
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; own = false; } }
+		public Material[] sharedMaterials { get { return mats; } set { mats = value ?? new Material[0]; own = false; } }
+		/// <summary>Like the engine, the first access gives this renderer its own copies of the materials.</summary>
+		public Material material { get { return materials.Length > 0 ? mats[0] : null; } set { sharedMaterial = value; own = true; } }
+		public Material[] materials
+		{
+			get { if (!own) { mats = mats.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray(); own = true; } return mats; }
+			set { mats = value ?? new Material[0]; own = true; }
+		}
+	}
+	public class MeshRenderer : Renderer { }
+	public class LineRenderer : Renderer { }
+
+	public enum LightType { Spot, Directional, Point }
+	public sealed class Light : Behaviour
+	{
+		public Color color = Color.white;
+		public float intensity = 1f, range = 10f, spotAngle = 30f;
+		public LightType type = LightType.Point;
+	}
+
+	public sealed class Camera : Behaviour
+	{
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public Color backgroundColor = Color.black;
+		public int cullingMask = -1;
+		public Rect rect = new Rect(0, 0, 1, 1);
+		public bool orthographic;
+		public static Camera main { get { return Engine.Objects.Where(g => g.tag == "MainCamera").Select(g => g.camera).FirstOrDefault(c => c != null && c.enabled); } }
+		/// <summary>The camera being drawn; here the first enabled camera of the scene.</summary>
+		public static Camera current { get { return Engine.Objects.Select(g => g.camera).FirstOrDefault(c => c != null && c.enabled); } }
+	}
+
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+	public sealed class AnimationClip : Object
+	{
+		public float length = 1f;
+		public WrapMode wrapMode;
+		public AnimationClip() { }
+		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
+	}
+
+	public sealed class AnimationState
+	{
+		internal float startedAt;
+		internal bool playing;
+		public AnimationClip clip;
+		public string name { get { return clip.name; } }
+		public float speed = 1f;
+		public float weight = 1f;
+		public WrapMode wrapMode;
+		public float length { get { return clip.length; } }
+		public float time { get { return playing ? (Time.time - startedAt) * speed : 0f; } set { startedAt = Time.time - value / (speed == 0 ? 1 : speed); } }
+		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
+		internal bool Running(WrapMode owner)
+		{
+			var mode = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode != WrapMode.Default ? clip.wrapMode : owner;
+			if (playing && (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever)) return true;
+			if (playing && Math.Abs(time) >= length) playing = false;
+			return playing;
+		}
+	}
+
+	/// <summary>Play marks a clip playing for its length (looped clips until stopped); nothing moves.</summary>
+	public sealed class Animation : Behaviour, System.Collections.IEnumerable
+	{
+		readonly List<AnimationState> states = new List<AnimationState>();
+		public AnimationClip clip;
+		public WrapMode wrapMode;
+		public bool playAutomatically = true;
+
+		public void AddClip(AnimationClip c, string newName) { c.name = newName; if (this[newName] == null) states.Add(new AnimationState { clip = c }); if (clip == null) clip = c; }
+		public AnimationState this[string n] { get { return states.FirstOrDefault(s => s.name == n) ?? (clip != null && clip.name == n ? Add(clip) : null); } }
+		AnimationState Add(AnimationClip c) { var s = new AnimationState { clip = c }; states.Add(s); return s; }
+		public int GetClipCount() { return states.Count; }
+		public bool isPlaying { get { return states.Any(s => s.Running(wrapMode)); } }
+		public bool IsPlaying(string n) { var s = this[n]; return s != null && s.Running(wrapMode); }
+		public bool Play() { return clip != null && Play(clip.name); }
+		public bool Play(string n)
+		{
+			var s = this[n];
+			if (s == null) { Debug.LogWarning("Animation '" + n + "' is not on " + name); return false; }
+			foreach (var o in states) o.playing = false;
+			s.playing = true; s.startedAt = Time.time;
+			return true;
+		}
+		public void CrossFade(string n) { Play(n); }
+		public void CrossFade(string n, float fade) { Play(n); }
+		public void Stop() { foreach (var s in states) s.playing = false; }
+		public void Stop(string n) { var s = this[n]; if (s != null) s.playing = false; }
+		public void Rewind() { foreach (var s in states) s.startedAt = Time.time; }
+		public void Rewind(string n) { var s = this[n]; if (s != null) s.startedAt = Time.time; }
+		public void Sample() { }
+		public System.Collections.IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		bool playing;
+		public float emissionRate = 10f, startSize = 1f, startSpeed = 1f, startLifetime = 1f;
+		public Color startColor = Color.white;
+		public bool enableEmission = true, loop = true, playOnAwake = true;
+		public int particleCount { get; private set; }
+		public bool isPlaying { get { return playing; } }
+		public bool isStopped { get { return !playing; } }
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
+		public void Clear() { particleCount = 0; }
+		public void Emit(int count) { particleCount += count; }
+		public int GetParticles(Particle[] particles) { return 0; }
+		public void SetParticles(Particle[] particles, int size) { particleCount = size; }
+	}
+
+	public struct Particle
+	{
+		public Vector3 position, velocity;
+		public float size, lifetime, startLifetime, rotation;
+		public Color color;
+	}
+
+	public sealed class LightmapData
+	{
+		public Texture2D lightmapFar, lightmapNear;
+	}
+
+	public static class LightmapSettings
+	{
+		public static LightmapData[] lightmaps = new LightmapData[0];
+	}
+
+	public sealed class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public Bounds bounds;
+	}
+	public sealed class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+
+	public struct Bounds
+	{
+		public Vector3 center, size;
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+		public Vector3 extents { get { return size * 0.5f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+	}
+
+	/// <summary>A real HTTP GET on a background task; coroutines that yield it wait until it is done.</summary>
+	public sealed class WWW : IDone, IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+		readonly Task<byte[]> task;
+		public string url { get; private set; }
+
+		public WWW(string url)
+		{
+			this.url = url;
+			task = Task.Run(async () =>
+			{
+				using (var resp = await client.GetAsync(url))
+				{
+					resp.EnsureSuccessStatusCode();
+					return await resp.Content.ReadAsByteArrayAsync();
+				}
+			});
+		}
+
+		public bool isDone { get { return task.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return !isDone ? null : task.IsFaulted ? (task.Exception.InnerException?.Message ?? "failed") : task.IsCanceled ? "timed out" : null; } }
+		public byte[] bytes { get { return isDone && error == null ? task.Result : new byte[0]; } }
+		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+		public int size { get { return bytes.Length; } }
+		public Texture2D texture { get { var t = new Texture2D(2, 2) { name = url }; t.LoadImage(bytes); return t; } }
+		public void Dispose() { }
+	}
+}
