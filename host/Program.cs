@@ -16,6 +16,10 @@ namespace Host
 		public int Width = 1280, Height = 720;
 		public SystemLanguage Language = SystemLanguage.English;
 		public int Memory = 2048;
+		/// <summary>Addresses of this machine's servers: the house ad's name, its images, the statistics (empty: none).</summary>
+		public string AdName = "", AdImages = "", Stats = "";
+		/// <summary>The options of the running session, read by the scenes as they are built.</summary>
+		public static Options Current = new Options();
 
 		public static Options Parse(string[] args)
 		{
@@ -30,6 +34,9 @@ namespace Host
 					case "--screen": var wh = v.Split('x'); o.Width = int.Parse(wh[0]); o.Height = int.Parse(wh[1]); break;
 					case "--lang": o.Language = Enum.Parse<SystemLanguage>(v, true); break;
 					case "--memory": o.Memory = int.Parse(v); break;
+					case "--ad-name": o.AdName = v; break;
+					case "--ad-images": o.AdImages = v; break;
+					case "--stats": o.Stats = v; break;
 					default: throw new ArgumentException("unknown option " + args[i]);
 				}
 			}
@@ -44,6 +51,7 @@ namespace Host
 
 		public Session(Options o, TextWriter output = null)
 		{
+			Options.Current = o;
 			Engine.Out = output ?? Console.Out;
 			Application.persistentDataPath = o.Data;
 			Application.systemLanguage = o.Language;
@@ -177,7 +185,7 @@ namespace Host
 		{
 			Options o;
 			try { o = Options.Parse(args); }
-			catch (Exception e) { Console.Error.WriteLine(e.Message + "\noptions: --scene NAME --data DIR --screen WxH --lang LANGUAGE --memory MB"); return 2; }
+			catch (Exception e) { Console.Error.WriteLine(e.Message + "\noptions: --scene NAME --data DIR --screen WxH --lang LANGUAGE --memory MB --ad-name URL --ad-images URL --stats URL"); return 2; }
 			var s = new Session(o);
 			Console.WriteLine(Help);
 			string line;

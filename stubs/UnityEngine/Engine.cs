@@ -54,6 +54,7 @@ namespace UnityEngine
 			pendingScene = null; PendingAsync = null; QuitRequested = false; OpenedUrls.Clear(); Log.Clear();
 			Time.Reset(); fixedTime = 0; Input.Reset(); AudioListener.volume = 1; Physics.Reset();
 			Application.loadedLevel = -1; Application.loadedLevelName = "";
+			Directory.CreateDirectory(Application.persistentDataPath);
 			PlayerPrefs.Load();
 		}
 

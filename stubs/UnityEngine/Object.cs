@@ -45,7 +45,7 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			var found = Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)).Cast<Object>().ToList();
+			var found = Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c)).Cast<Object>().ToList();
 			if (type.IsAssignableFrom(typeof(GameObject))) found.InsertRange(0, Engine.SceneObjects().Where(g => g.activeInHierarchy));
 			var result = (Object[])Array.CreateInstance(type, found.Count);
 			for (int i = 0; i < found.Count; i++) result[i] = found[i];
