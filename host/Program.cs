@@ -60,6 +60,7 @@ namespace Host
 			Engine.Reset();
 			Kit.RegisterCommonAssets();
 			StartupScenes.Register();
+			TutorialScenes.Register();
 			Engine.LoadScene(o.Scene);
 			Engine.Step();
 			lastState = State();
@@ -142,7 +143,7 @@ namespace Host
 			Input.ReleaseKey(k); Engine.Step();
 		}
 
-		/// <summary>What the screen shows: visible texts and textures with their screen rects, then GUI draws.</summary>
+		/// <summary>What the screen shows: visible texts and textures with their screen rects, the camera's pose, then GUI draws.</summary>
 		public static string Listing()
 		{
 			var lines = new List<string> { "scene " + Application.loadedLevelName + ", time " + Time.timeSinceLevelLoad.ToString("0.00", CultureInfo.InvariantCulture) + " s" };
@@ -153,6 +154,8 @@ namespace Host
 				var tex = g.GetComponent<GUITexture>();
 				if (tex != null && tex.enabled && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()));
 			}
+			var cam = Camera.current;
+			if (cam != null) lines.Add("  camera  " + cam.name + " at " + cam.transform.position + " facing " + cam.transform.forward.ToString("F2"));
 			foreach (var d in GUI.Draws) lines.Add("  " + d);
 			return string.Join("\n", lines);
 		}
