@@ -52,6 +52,7 @@ namespace Host
 			Engine.Reset();
 			Kit.RegisterCommonAssets();
 			StartupScenes.Register();
+			MenuScenes.Register();
 			Engine.LoadScene(o.Scene);
 			Engine.Step();
 			lastState = State();
@@ -141,9 +142,9 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && text.enabled && text.text.Length > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
+				if (text != null && Shown(text) && text.text.Length > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
 				var tex = g.GetComponent<GUITexture>();
-				if (tex != null && tex.enabled && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()));
+				if (tex != null && Shown(tex) && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()) + (tex.texture != null && tex.texture.name != g.name ? " " + tex.texture.name : ""));
 			}
 			foreach (var d in GUI.Draws) lines.Add("  " + d);
 			return string.Join("\n", lines);
@@ -158,11 +159,18 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && text.enabled && text.text.Length > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
+				if (text != null && Shown(text) && text.text.Length > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
 				var tex = g.GetComponent<GUITexture>();
-				if (tex != null && tex.enabled && tex.color.a > 0) s.Add("texture " + g.name);
+				if (tex != null && Shown(tex) && tex.color.a > 0) s.Add("texture " + g.name);
 			}
 			return s;
+		}
+
+		/// <summary>Enabled and at least partly on the screen (elements moved off it are not seen).</summary>
+		static bool Shown(GUIElement e)
+		{
+			var r = e.GetScreenRect();
+			return e.enabled && r.xMax > 0 && r.x < Screen.width && r.yMax > 0 && r.y < Screen.height;
 		}
 
 		void Changes()

@@ -64,6 +64,10 @@ public class StartupTests
 	public void LoaderCountsToTheChosenMissionInTheSystemLanguageAndAppliesQuality()
 	{
 		var p = new Play("loader_aml");
+		string seen = "";
+		while (Application.loadedLevelName == "loader_aml" && Time.time < 10) { seen = GameObject.Find("dynamicTextField").guiText.text; p.Do("step 1"); }
+		Assert.Equal("Loading 100%", seen);
+		Assert.Equal("menu", Application.loadedLevelName);
 		IO.State.LoadCar = 2; IO.State.LoadTheme = 1; IO.State.LoadMission = 1; IO.Settings.Quality = 2;
 		p.Do("quit");
 		p = new Play("loader", p.Data);
