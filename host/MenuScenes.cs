@@ -72,6 +72,11 @@ namespace Host
 			m.More = Hud("More", 0.98f, 0.03f, 160, 64, Anchor.BottomRight, outside: 0.5f).guiTexture;
 			m.Fakkebuk = Hud("Facebook", 0.02f, 0.03f, 64, 64, Anchor.BottomLeft, outside: 0.5f).guiTexture;
 			m.AdSet = Tex("AdSettings", 0.95f, 0.93f, 64, 64);
+			var ad = Add<wsSuperAd>("superAd");
+			ad.ReferenceField = m.AdSet;
+			ad.aa = Options.Current.AdName; ad.aar = Options.Current.AdImages;
+			ad.laa = mm.laa = Options.Current.Stats;
+			Add<TempAdController>("adBanner");
 
 			var o = mm.optionMenu;
 			o.MusicMenu = Button("Music", 0.35f, 0.86f, Side.Left, "Music");

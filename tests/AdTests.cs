@@ -33,4 +33,36 @@ public class AdTests
 		Assert.Equal(2, IO.FromAdCache("http://any.example/wsha_tiny1.jpg").width);
 		Assert.Equal(new[] { "abcde.jpg" }, System.Array.ConvertAll(Directory.GetFiles(p.Data, "*.jpg"), Path.GetFileName));
 	}
+
+	[Fact]
+	public void HouseAdIsDownloadedCachedShownAgainFromTheCacheAndLogsItsTap()
+	{
+		using var server = new LocalServer();
+		server.Files["/ad"] = System.Text.Encoding.UTF8.GetBytes("wsha_fghij.jpg");
+		server.Files["/img/wsha_fghij.jpg"] = Jpg(430, 120);
+		string[] opts = { "--ad-name", server.Address + "ad", "--ad-images", server.Address + "img/", "--stats", server.Address + "stats" };
+		var p = new Play("menu", null, opts);
+		Assert.Contains("+ texture sField", p.Do("wait 1"));
+		Assert.True(File.Exists(Path.Combine(p.Data, "fghij.jpg")));
+		p.Do("quit");
+		server.Requests.Clear();
+		p = new Play("menu", p.Data, opts);
+		p.Do("wait 1");
+		Assert.Equal(new[] { "/ad" }, server.Requests.ToArray());
+		Assert.Equal(320, GameObject.Find("sField").guiTexture.pixelInset.width);
+		Assert.Contains("[open url] https://play.google.com/store/apps/developer?id=Sample+Games", p.Do("tap sField", "wait 0.1"));
+		Assert.Contains("/stats?t=a&g=pr3d&a=" + (int)ActionName.AdImage, server.Requests);
+	}
+
+	[Fact]
+	public void MenuLinksAreCountedAtTheStatisticsAddressAndAnEmptyAddressSendsNothing()
+	{
+		using var server = new LocalServer();
+		var p = new Play("menu", null, "--stats", server.Address + "stats");
+		p.Do("wait 2", "tap More", "tap Facebook", "wait 0.1");
+		Assert.Equal(new[] { "/stats?t=a&g=pr3d&a=" + (int)ActionName.MoreGamesButton, "/stats?t=a&g=pr3d&a=" + (int)ActionName.Fasche }, server.Requests.ToArray());
+		p.Do("wait 1.5");
+		IO.LogActionCall("", ActionName.Fasche);
+		Assert.Empty(GameObject.FindObjectsOfType(typeof(wsBackgroundRequest)));
+	}
 }

@@ -262,6 +262,8 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }
+		/// <summary>A coroutine that yields the request resumes on the next frame with it done, so runs repeat.</summary>
+		internal void Wait() { try { task.Wait(); } catch (AggregateException) { } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return !isDone ? null : task.IsFaulted ? (task.Exception.InnerException?.Message ?? "failed") : task.IsCanceled ? "timed out" : null; } }
 		public byte[] bytes { get { return isDone && error == null ? task.Result : new byte[0]; } }

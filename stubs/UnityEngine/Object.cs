@@ -115,8 +115,11 @@ namespace UnityEngine
 			if (type == null) { Debug.LogError("AddComponent: no component class named " + className); return null; }
 			return AddComponent(type);
 		}
+		/// <summary>Adds the component, after the ones its RequireComponent attributes name that are missing.</summary>
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (var t in r.types) if (GetComponent(t) == null) AddComponent(t);
 			var c = AddComponentInternal(type);
 			Engine.ComponentAdded(c);
 			return c;
@@ -330,7 +333,12 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tip) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type a, Type b) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute
+	{
+		internal readonly Type[] types;
+		public RequireComponent(Type t) { types = new[] { t }; }
+		public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
+	}
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 
@@ -358,6 +366,7 @@ namespace UnityEngine
 			{
 				case WaitForSeconds _: return Time.time >= resumeAt;
 				case Coroutine c: return c.done;
+				case WWW w: w.Wait(); return true;
 				case IDone d: return d.isDone;
 				default: return true;
 			}
