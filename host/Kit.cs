@@ -1,12 +1,16 @@
 // Helpers the host's scenes are built with: plain objects, GUI elements placed in viewport units,
 // blank placeholder art and generated sounds (the scene files and art of the game are not part of it).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
 {
 	static class Kit
 	{
+		/// <summary>The GUI prefabs served at Resources path "Prefabs/Gui/NAME", by name.</summary>
+		public static Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
+
 		public static GameObject Obj(string name, Transform parent = null, Vector3? position = null)
 		{
 			var go = new GameObject(name);
@@ -74,6 +78,7 @@ namespace Host
 			foreach (var folder in new[] { "Interface", "Textures", "CPLM", "CPLM/LRAM", "UI", "UI/Global" })
 				Engine.RegisterAssets(folder, (path, type) => type == typeof(Font) ? (UnityEngine.Object)new Font(path) : Blank(path.Substring(path.LastIndexOf('/') + 1)));
 			Engine.RegisterAssets("Materials", (path, type) => new Material((Shader)null) { name = path.Substring(10) });
+			Engine.RegisterAssets("Prefabs/Gui", (path, type) => Prefabs.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out var b) ? b() : null);
 		}
 	}
 }

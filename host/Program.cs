@@ -52,6 +52,7 @@ namespace Host
 			Engine.Reset();
 			Kit.RegisterCommonAssets();
 			StartupScenes.Register();
+			MissionScenes.Register();
 			Engine.LoadScene(o.Scene);
 			Engine.Step();
 			lastState = State();
@@ -67,11 +68,11 @@ namespace Host
 			switch (a[0])
 			{
 				case "wait": Engine.Run(F(a, 1, 1f)); break;
-				case "step": for (int i = 0, n = (int)F(a, 1, 1); i < n; i++) Engine.Step(); break;
-				case "tap": if (!Target(a, out var p)) return false; Tap(p); break;
+				case "step": for (int i = 0, k = (int)F(a, 1, 1); i < k; i++) Engine.Step(); break;
+				case "tap": if (!Target(a, out var p, out int n)) return false; Tap(p); break;
 				case "tapat": Tap(new Vector2(F(a, 1, 0), F(a, 2, 0))); break;
-				case "hold": if (!Target(a, out p)) return false; Hold(p, F(a, 2, 1f)); break;
-				case "drag": if (!Target(a, out p)) return false; Drag(p, new Vector2(F(a, 2, 0), F(a, 3, 0)), F(a, 4, 0.5f)); break;
+				case "hold": if (!Target(a, out p, out n)) return false; Hold(p, F(a, n, 1f)); break;
+				case "drag": if (!Target(a, out p, out n)) return false; Drag(p, new Vector2(F(a, n, 0), F(a, n + 1, 0)), F(a, n + 2, 0.5f)); break;
 				case "key": Key(a.Length > 1 ? a[1] : "", F(a, 2, 0)); break;
 				case "tilt": Input.acceleration = new Vector3(F(a, 1, 0), F(a, 2, 0), F(a, 3, -1)); Engine.Step(); break;
 				case "axis": Input.SetAxis(a.Length > 1 ? a[1] : "", F(a, 2, 0)); Engine.Step(); break;
@@ -85,15 +86,18 @@ namespace Host
 			return true;
 		}
 
-		public const string Help = "commands: wait S | step N | tap NAME | tapat X Y | hold NAME S | drag NAME DX DY [S] | key KEY [S] | tilt X Y Z | axis NAME V | screen | prefs | quit";
+		public const string Help = "commands: wait S | step N | tap NAME | tapat X Y | hold NAME|X Y S | drag NAME|X Y DX DY [S] | key KEY [S] | tilt X Y Z | axis NAME V | screen | prefs | quit";
 
 		static float F(string[] a, int i, float d) { return a.Length > i ? float.Parse(a[i], CultureInfo.InvariantCulture) : d; }
 
-		/// <summary>The centre of the named element's screen rect (the first active one of that name).</summary>
-		bool Target(string[] a, out Vector2 p)
+		/// <summary>The centre of the named element's screen rect (the first active one of that name), or the
+		/// screen point X Y; <paramref name="next"/> is the index of the command's next argument.</summary>
+		bool Target(string[] a, out Vector2 p, out int next)
 		{
-			p = Vector2.zero;
+			p = Vector2.zero; next = 2;
 			string name = a.Length > 1 ? a[1] : "";
+			var ci = CultureInfo.InvariantCulture;
+			if (a.Length > 2 && float.TryParse(name, NumberStyles.Float, ci, out float x) && float.TryParse(a[2], NumberStyles.Float, ci, out float y)) { p = new Vector2(x, y); next = 3; return true; }
 			var el = Engine.Objects.Where(g => g.name == name || Path(g) == name || Path(g).EndsWith("/" + name))
 				.Select(g => g.GetComponent<GUIElement>()).FirstOrDefault(e => e != null && e.enabled)
 				?? Engine.Objects.Where(g => g.name == name).Select(g => g.GetComponent<GUIElement>()).FirstOrDefault(e => e != null);
@@ -141,13 +145,16 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && text.enabled && text.text.Length > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
+				if (text != null && text.enabled && text.text.Length > 0 && OnScreen(text)) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
 				var tex = g.GetComponent<GUITexture>();
-				if (tex != null && tex.enabled && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()));
+				if (tex != null && tex.enabled && tex.color.a > 0 && OnScreen(tex)) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()));
+				foreach (var e in Effects(g)) lines.Add("  " + e);
 			}
 			foreach (var d in GUI.Draws) lines.Add("  " + d);
 			return string.Join("\n", lines);
 		}
+
+		static bool OnScreen(GUIElement e) { return e.GetScreenRect().Overlaps(new Rect(0, 0, Screen.width, Screen.height)); }
 
 		static string R(Rect r) { return string.Format(CultureInfo.InvariantCulture, "[{0:0},{1:0} {2:0}x{3:0}]", r.x, r.y, r.width, r.height); }
 
@@ -158,11 +165,22 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && text.enabled && text.text.Length > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
+				if (text != null && text.enabled && text.text.Length > 0 && OnScreen(text)) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
 				var tex = g.GetComponent<GUITexture>();
-				if (tex != null && tex.enabled && tex.color.a > 0) s.Add("texture " + g.name);
+				if (tex != null && tex.enabled && tex.color.a > 0 && OnScreen(tex)) s.Add("texture " + g.name);
+				s.AddRange(Effects(g));
 			}
 			return s;
+		}
+
+		/// <summary>What the player hears and sees of the world: audible sounds, lit lamps and flares, emitting particles.</summary>
+		static IEnumerable<string> Effects(GameObject g)
+		{
+			if (AudioListener.volume > 0 && g.GetComponents<AudioSource>().Any(a => a.enabled && a.isPlaying && !a.mute && a.volume > 0.01f)) yield return "sound " + g.name;
+			var r = g.GetComponent<Renderer>();
+			if (r != null && r.enabled && (g.GetComponent<Light>() != null || g.GetComponent<wsCarGlow>() != null)) yield return "light " + g.name;
+			var ps = g.GetComponent<ParticleSystem>();
+			if (ps != null && ps.enableEmission) yield return "particles " + g.name;
 		}
 
 		void Changes()

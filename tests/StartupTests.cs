@@ -67,9 +67,9 @@ public class StartupTests
 		IO.State.LoadCar = 2; IO.State.LoadTheme = 1; IO.State.LoadMission = 1; IO.Settings.Quality = 2;
 		p.Do("quit");
 		p = new Play("loader", p.Data);
-		string log = p.Do("wait 1.2");
+		string log = p.Do("wait 1.2", "wait 4");
 		Assert.Equal(2, QualitySettings.currentLevel);
-		Assert.Contains("Channel_A", log);
+		Assert.Contains("[scene] Channel_A", log);
 		Assert.Equal(1, IO.Settings.Aic);
 	}
 
