@@ -30,7 +30,7 @@ namespace Host
 		{
 			var t = Tex(name, 0, 0, 480, 48);
 			t.pixelInset = new Rect(Screen.width / 2 - 240, Screen.height * 0.72f - 24, 480, 48);
-			Text(name + "_caption", caption, 0.5f, 0.72f, 22, t.transform);
+			Text(name + "_caption", caption, 0, 0, 22, t.transform).pixelOffset = new Vector2(Screen.width / 2, Screen.height * 0.72f);
 			if (name != "gui_card_description") t.gameObject.AddComponent<DestroyByTime>().TimeBeforeDestroy = 3;
 			return t.gameObject;
 		}

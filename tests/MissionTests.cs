@@ -33,4 +33,33 @@ public class MissionTests
 		Assert.Contains("+ texture throttle", log);
 		Assert.True(Logic.levelHasStarted);
 	}
+
+	static Transform Car { get { return GameObject.Find("Player/Car").transform; } }
+	static float Yaw { get { return Mathf.DeltaAngle(0, Car.eulerAngles.y); } }
+
+	[Fact]
+	public void DrivingShiftsUpShowsKmhAndSteersByArrowsTiltOrWheelMirroredOrNot()
+	{
+		var p = Level("Carpark_Common", "_io_set_Input=2", "_io_set_Mirror=1");
+		p.Do("wait 4", "hold throttle 7");
+		Assert.Equal(3, Car.GetComponent<Drivetrain>().gear);
+		int kmh = int.Parse(GameObject.Find("Speedometer_attachedText").guiText.text);
+		Assert.InRange(Car.rigidbody.velocity.magnitude * 3.6f - kmh, 0, 1.5f);
+		Assert.True(kmh > 40, "speed " + kmh);
+		p.Do("hold steerLeft 1");
+		Assert.True(Yaw < -10, "arrows: " + Yaw);
+		Assert.True(GameObject.Find("throttle").guiTexture.GetScreenRect().x < 100, "mirrored pedals");
+		Assert.Contains("texture steerLeft [1088,", p.Do("screen"));
+
+		p = Level("Carpark_Common", "_io_set_Input=1");
+		p.Do("wait 4", "tilt 0.5 0 -1", "hold throttle 2");
+		Assert.True(Yaw > 10, "tilt: " + Yaw);
+
+		p = Level("Carpark_Common", "_io_set_Input=0");
+		Assert.Contains("draw steeringWheel at (x:40.00, y:296.00", p.Do("wait 4", "screen"));
+		p.Do("hold throttle 2", "drag 232 400 200 -150 1");
+		Assert.True(Yaw > 3, "wheel: " + Yaw);
+		p = Level("Carpark_Common", "_io_set_Input=0", "_io_set_Mirror=1");
+		Assert.Contains("draw steeringWheel at (x:856.00", p.Do("wait 4", "screen"));
+	}
 }
