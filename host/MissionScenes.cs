@@ -83,7 +83,7 @@ namespace Host
 			var ng = logic.AddComponent<NaviGuide>();
 			ng.GuideElement = new NaviGuide.GuideElementCollection
 			{
-				Cleared = Tex("Cleared", 0.5f, 0.62f, 200, 48), Match = Tex("Match", 0.5f, 0.62f, 200, 48), Next = Tex("Next", 0.5f, 0.62f, 200, 48),
+				Cleared = Tex("Cleared", 0.5f, 0.62f, 200, 48), Match = Tex("Match", 0.5f, 0.62f, 200, 48), Next = Tex("NextZone", 0.5f, 0.62f, 200, 48),
 				uTurn = Tex("uTurn", 0.5f, 0.62f, 200, 48), Wait = Tex("Wait", 0.5f, 0.62f, 200, 48),
 				CircleTexNameLD = "navi_circle_ld", CircleTexNameHD = "navi_circle_hd", ArrowTexNameLD = "navi_arrow_ld", ArrowTexNameHD = "navi_arrow_hd",
 			};
@@ -156,8 +156,8 @@ namespace Host
 		{
 			var t = Zone(group, id, z, yaw, ZoneID.ConnectingType.Parking, sector).transform;
 			t.gameObject.AddComponent<ParkingZoneController>();
-			Obj("front", t, new Vector3(0, CarPrefabs.WheelHeight, CarPrefabs.PointZ));
-			Obj("rear", t, new Vector3(0, CarPrefabs.WheelHeight, -CarPrefabs.PointZ));
+			Obj("front", t, new Vector3(0, CarPrefabs.WheelHeight, CarPrefabs.PointZ)).transform.localRotation = Quaternion.identity;
+			Obj("rear", t, new Vector3(0, CarPrefabs.WheelHeight, -CarPrefabs.PointZ)).transform.localRotation = Quaternion.identity;
 		}
 
 		public static Renderer Paint(GameObject go)

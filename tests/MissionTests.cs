@@ -62,4 +62,24 @@ public class MissionTests
 		p = Level("Carpark_Common", "_io_set_Input=0", "_io_set_Mirror=1");
 		Assert.Contains("draw steeringWheel at (x:856.00", p.Do("wait 4", "screen"));
 	}
+
+	[Fact]
+	public void ZonesAreParkedInForThreeSecondsOrPassedAndTimeTheirSectorWithGuidance()
+	{
+		var p = Level("Carpark_Common", "_io_LM=2");
+		string log = p.Do("wait 4", "hold throttle 4");
+		Assert.Contains("+ text Zones_attachedText: \"1/2\"", log);
+		Assert.Contains("+ text gui_timer_start_caption: \"Sector time started\"", log);
+		Assert.Contains("+ text SectorTime_attachedText: \"18\"", log);
+		Assert.Contains("+ texture Match", p.Do("hold brake 0.2"));
+		Assert.Contains("+ texture Wait", p.Do("hold brake 1.3", "wait 1"));
+		Assert.Equal(1, Logic.zonesToComplete);
+		log = p.Do("wait 3");
+		Assert.Equal(0, Logic.zonesToComplete);
+		Assert.Contains("+ text gui_timer_passed_caption: \"Sector time passed\"", log);
+
+		p = Level("Carpark_Common", "_io_LM=3");
+		Assert.Contains("+ texture uTurn", p.Do("wait 4", "hold throttle 3", "hold brake 1"));
+		Assert.DoesNotContain("+ texture Wait", p.Do("wait 4"));
+	}
 }
