@@ -53,7 +53,7 @@ namespace Host
 			Sound(music, "level_music", 4, playOnAwake: true, loop: true);
 
 			// an obstacle behind the start, a secret card beside the way ahead, a hint before the first zone
-			var cone = Obj("cone", Obj("obstacle", null, new Vector3(0, 0, -9)).transform, Vector3.zero);
+			var cone = Obj("cone", Obj("obstacle", null, new Vector3(0, 0, -6)).transform, Vector3.zero);
 			Paint(cone);
 			cone.AddComponent<Rigidbody>().mass = 20;
 			var col = Obj("collider", cone.transform, new Vector3(0, 0.4f, 0));

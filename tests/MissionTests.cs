@@ -82,4 +82,68 @@ public class MissionTests
 		Assert.Contains("+ texture uTurn", p.Do("wait 4", "hold throttle 3", "hold brake 1"));
 		Assert.DoesNotContain("+ texture Wait", p.Do("wait 4"));
 	}
+
+	const string Park = "hold throttle 3", Stop = "hold brake 1";
+
+	[Fact]
+	public void WinningSavesTheRankShowsStarsAndUnlocksThenNextRestartAndExit()
+	{
+		var p = Level("Carpark_Common", "Common_0_2=3", "Common_0_3=3");
+		string log = p.Do("wait 4", Park, Stop, "wait 4", "wait 2");
+		Assert.Contains("+ text VictoryHead: \"Mission complete\"", log);
+		Assert.Contains("+ texture StarC", log);
+		Assert.Contains("+ texture Perfect", log);
+		Assert.Contains("+ text unlocked_car_cargo_caption: \"cargo unlocked\"", log);
+		Assert.Equal(4, PlayerPrefs.GetInt("Common_0_1"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Common_0_1_d"));
+		Assert.Contains("[scene] Carpark_Common", p.Do("tap Next"));
+		Assert.Equal(2, IO.State.LoadMission);
+		Assert.Contains("+ text Zones_attachedText: \"0/2\"", p.Do("wait 4"));
+		Assert.Contains("+ text VictoryHead", p.Do("hold throttle 4", "hold brake 1.5", "wait 4", "wait 2"));
+		Assert.Contains("[scene] Carpark_Common", p.Do("tap Restart"));
+		Assert.Equal(2, IO.State.LoadMission);
+		Assert.Contains("[scene] loader_mm", p.Do("wait 4", "hold throttle 4", "hold brake 1.5", "wait 4", "wait 2", "tap Exit"));
+	}
+
+	[Fact]
+	public void LosingAllLivesFailsWithTheReasonThenRestartAndExit()
+	{
+		var p = Level("Carpark_Common", "_io_set_Difficulty=2");
+		string log = p.Do("wait 4", "hold reverse 2.5", "wait 1");
+		Assert.Contains("+ text FailedHead: \"Mission failed\"", log);
+		Assert.Contains("+ text Reason_attachedText: \"No lives left\\n\"", log);
+		Assert.Contains("[scene] Carpark_Common", p.Do("tap Restart"));
+		Assert.Contains("[scene] loader_mm", p.Do("wait 4", "hold reverse 2.5", "wait 1", "tap Exit"));
+	}
+
+	[Fact]
+	public void PauseFreezesTheLevelAndContinuesRestartsOrExits()
+	{
+		var p = Level("Carpark_Common");
+		string log = p.Do("wait 4", "hold throttle 1", "key Escape");
+		Assert.Contains("+ text PauseHead: \"Pause\"", log);
+		Assert.Equal(0, Time.timeScale);
+		float z = Car.position.z;
+		p.Do("hold throttle 1", "wait 1");
+		Assert.Equal(z, Car.position.z);
+		log = p.Do("tap Continue", "wait 1");
+		Assert.Contains("- text PauseHead: \"Pause\"", log);
+		Assert.Contains("+ texture Lifes", log);
+		Assert.NotEqual(z, Car.position.z);
+		Assert.Contains("[scene] Carpark_Common", p.Do("key P", "tap Restart"));
+		Assert.Contains("[scene] loader_mm", p.Do("wait 4", "key P", "tap Exit"));
+	}
+
+	[Fact]
+	public void ACrashCostsOneLifeAndKnocksTheObstacleAwayAndGettingStuckFails()
+	{
+		var p = Level("Carpark_Common");
+		var cone = Object.FindObjectOfType<ObstacleController>();
+		string log = p.Do("wait 4", "hold reverse 2.5");
+		Assert.Contains("+ text Lifes_attachedText: \"2\"", log);
+		Assert.Equal(12, cone.gameObject.layer);
+		log = p.Do("hold throttle 9", "wait 4");
+		Assert.Contains("+ text FailedHead", log);
+		Assert.Contains("+ text Reason_attachedText: \"The car got stuck\\n\"", log);
+	}
 }

@@ -246,6 +246,7 @@ namespace UnityEngine
 			var cols = Active();
 			var now = new HashSet<(Collider, Collider)>();
 			var velocities = new Dictionary<(Collider, Collider), Vector3>();
+			var hitterFirst = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++)
 				{
@@ -256,9 +257,11 @@ namespace UnityEngine
 					if (!Overlap(ba, bb, 0.01f)) continue;
 					now.Add((a, b));
 					velocities[(a, b)] = (ra == null ? Vector3.zero : ra.velocity) - (rb == null ? Vector3.zero : rb.velocity);
+					if ((rb == null ? 0 : rb.velocity.sqrMagnitude) > (ra == null ? 0 : ra.velocity.sqrMagnitude)) hitterFirst.Add((a, b));
 					if (!a.isTrigger && !b.isTrigger) Separate(a, b, ra, rb, ba, bb);
 				}
-			foreach (var p in now) Notify(p.Item1, p.Item2, touching.Contains(p) ? "Stay" : "Enter", velocities[p]);
+			// the faster body of a pair (the one that hit) hears of the contact first
+			foreach (var p in now) if (hitterFirst.Contains(p)) Notify(p.Item2, p.Item1, touching.Contains(p) ? "Stay" : "Enter", -velocities[p]); else Notify(p.Item1, p.Item2, touching.Contains(p) ? "Stay" : "Enter", velocities[p]);
 			foreach (var p in touching.Where(p => !now.Contains(p)).ToList()) if (p.Item1 && p.Item2) Notify(p.Item1, p.Item2, "Exit", Vector3.zero);
 			touching.Clear();
 			touching.UnionWith(now);
