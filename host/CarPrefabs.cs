@@ -78,17 +78,19 @@ namespace Host
 			fx.headlightGlow = new[] { Flare(car, "flare_head_L", -0.6f, 2.1f), Flare(car, "flare_head_R", 0.6f, 2.1f) };
 			fx.shadow = Obj("shadow", car.transform, Vector3.zero);
 			MissionScenes.Paint(fx.shadow);
+			cb.skidSmoke.minSlipTime = 0.5f;
 			cb.skidSmoke.RearLeft = Obj("smoke_RL", car.transform, new Vector3(-0.8f, -0.3f, -1.3f)).AddComponent<ParticleSystem>();
 			cb.skidSmoke.RearRight = Obj("smoke_RR", car.transform, new Vector3(0.8f, -0.3f, -1.3f)).AddComponent<ParticleSystem>();
 
 			// sounds
 			var snd = car.AddComponent<CarSoundController>();
-			CarSoundController.CarAudio A(string n, float seconds = 1, bool loop = true) { var s = Sound(Obj("snd_" + n, car.transform, Vector3.zero), n, seconds, loop: loop); return new CarSoundController.CarAudio { source = s, clip = s.clip }; }
+			CarSoundController.CarAudio A(string n, float seconds = 1, bool loop = true) { var s = Sound(Obj("snd_" + n, car.transform, Vector3.zero), n, seconds, n == "wind", loop); return new CarSoundController.CarAudio { source = s, clip = s.clip }; }
 			snd.Throttle = A("throttle"); snd.Idle = A("idle"); snd.StartEngine = A("start_engine", 1, false);
 			snd.Brake = A("brake"); snd.BrakeSplitFx = A("brake_split", 0.5f, false); snd.Skid = A("skid");
-			snd.CrashFast = A("crash_fast", 0.6f, false); snd.CrashSlow = A("crash_slow", 0.4f, false); snd.Scrape = A("scrape", 0.5f, false); snd.Wind = A("wind");
+			snd.CrashFast = A("crash_fast", 1.5f, false); snd.CrashSlow = A("crash_slow", 1.5f, false); snd.Scrape = A("scrape", 0.5f, false); snd.Wind = A("wind");
 			snd.blinker = new CarSoundController.BlinkAudio { On = A("blink_on", 0.2f, false).source, Off = A("blink_off", 0.2f, false).source, Loop = A("blink_loop", 0.8f).source };
-			snd.allSources = car.GetComponentsInChildren<AudioSource>().Where(s => s != snd.StartEngine.source).ToArray();
+			// the wind plays from the start, its volume rising with the speed
+			snd.allSources = car.GetComponentsInChildren<AudioSource>().Where(s => s != snd.StartEngine.source && s != snd.Wind.source).ToArray();
 			return root;
 		}
 

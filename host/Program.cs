@@ -71,7 +71,7 @@ namespace Host
 				case "step": for (int i = 0, k = (int)F(a, 1, 1); i < k; i++) Engine.Step(); break;
 				case "tap": if (!Target(a, out var p, out int n)) return false; Tap(p); break;
 				case "tapat": Tap(new Vector2(F(a, 1, 0), F(a, 2, 0))); break;
-				case "hold": if (!Target(a, out p, out n)) return false; Hold(p, F(a, n, 1f)); break;
+				case "hold": if (!Target(a, out p, out n)) return false; Hold(p, F(a, n, 1f)); break; // prints what changed while held, then on release
 				case "drag": if (!Target(a, out p, out n)) return false; Drag(p, new Vector2(F(a, n, 0), F(a, n + 1, 0)), F(a, n + 2, 0.5f)); break;
 				case "key": Key(a.Length > 1 ? a[1] : "", F(a, 2, 0)); break;
 				case "tilt": Input.acceleration = new Vector3(F(a, 1, 0), F(a, 2, 0), F(a, 3, -1)); Engine.Step(); break;
@@ -114,10 +114,11 @@ namespace Host
 			Input.SetTouch(0, p, TouchPhase.Ended); Engine.Step();
 		}
 
-		static void Hold(Vector2 p, float seconds)
+		void Hold(Vector2 p, float seconds)
 		{
 			Input.SetTouch(1, p, TouchPhase.Began); Engine.Step();
 			for (float t = 0; t < seconds; t += Engine.FrameTime) { Input.SetTouch(1, p, TouchPhase.Stationary); Engine.Step(); }
+			Changes();
 			Input.SetTouch(1, p, TouchPhase.Ended); Engine.Step();
 		}
 
@@ -150,6 +151,8 @@ namespace Host
 				if (tex != null && tex.enabled && tex.color.a > 0 && OnScreen(tex)) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()));
 				foreach (var e in Effects(g)) lines.Add("  " + e);
 			}
+			foreach (var c in Engine.Objects.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled))
+				lines.Add(string.Format(CultureInfo.InvariantCulture, "  camera {0} at {1} facing {2} fov {3:0}", c.name, c.transform.position, c.transform.eulerAngles, c.fieldOfView));
 			foreach (var d in GUI.Draws) lines.Add("  " + d);
 			return string.Join("\n", lines);
 		}

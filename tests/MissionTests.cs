@@ -146,4 +146,33 @@ public class MissionTests
 		Assert.Contains("+ text FailedHead", log);
 		Assert.Contains("+ text Reason_attachedText: \"The car got stuck\\n\"", log);
 	}
+
+	[Fact]
+	public void CameraShowsTheIntroThenTheSavedViewSwitchesOrbitsAndTurnsRoundInReverse()
+	{
+		var p = Level("Carpark_Common", "_io_set_Camera=1", "_io_LM=3");
+		var cam = GameObject.Find("Player/cam").GetComponent<CameraController>();
+		Assert.Contains("camera cam at (12.0, 7.0, -12.0)", p.Do("wait 1", "screen"));
+		p.Do("wait 3.5");
+		Assert.Equal(CameraController.ViewModes.Near, cam.ViewMode);
+		p.Do("tap camTop");
+		Assert.Equal(CameraController.ViewModes.Top, cam.ViewMode);
+		p.Do("tap camFar", "drag 640 600 100 0 1");
+		Assert.Equal(CameraController.ViewModes.Far, cam.ViewMode);
+		Assert.Equal(100, cam.yawAngle);
+		p.Do("hold reverse 1");
+		Assert.Equal(-180, cam.yawAngle);
+	}
+
+	[Fact]
+	public void TheCarSoundsLightsBlinksAndSmokesAsItIsDriven()
+	{
+		var p = Level("Carpark_Common", "_io_set_Input=1", "_io_LM=3", "_io_set_Quality=3");
+		string log = p.Do("wait 4", "hold reverse 2.5");
+		foreach (var e in new[] { "+ sound snd_idle", "+ sound snd_throttle", "+ light reverse_lights", "+ sound snd_crash_slow" }) Assert.Contains(e, log);
+		log = p.Do("hold throttle 3", "hold brake 0.3");
+		foreach (var e in new[] { "+ sound snd_wind", "+ light brake_lights", "+ light flare_brake_L", "+ sound snd_brake", "- light brake_lights" }) Assert.Contains(e, log);
+		log = p.Do("hold throttle 4", "tilt 1 0 -1", "wait 0.5", "wait 1", "wait 2");
+		foreach (var e in new[] { "+ sound snd_skid", "+ particles smoke_RL", "+ sound snd_blink_loop" }) Assert.Contains(e, log);
+	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the vehicle-physics package's Wheel: one wheel of the car, its transform at the wheel's centre.
 // A ray down from it finds the ground; there the wheel holds the car up on a spring, drives and brakes it along
-// its rolling direction and grips against sliding sideways, all within the tyre's grip.
+// its rolling direction and grips against sliding sideways by its slip angle, all within the tyre's grip.
 using UnityEngine;
 
 public class Wheel : MonoBehaviour
@@ -10,7 +10,7 @@ public class Wheel : MonoBehaviour
 	/// <summary>The tyre's speed along its rolling direction (m/s, negative backwards) and its sideways sliding speed (m/s).</summary>
 	public float wheelTireVelo, slipVelo;
 	internal const float radius = 0.34f;
-	const float travel = 0.2f, grip = 1f, rolling = 0.02f;
+	const float travel = 0.2f, grip = 1f, rolling = 0.02f, cornering = 10f;
 
 	/// <summary>One fixed step of this wheel, one of <paramref name="count"/> carrying the body: the spring settles
 	/// with the wheel's centre a radius above the ground.</summary>
@@ -33,7 +33,9 @@ public class Wheel : MonoBehaviour
 		float vx = Vector3.Dot(v, fwd), vy = Vector3.Dot(v, side);
 		// Brake and rolling resistance oppose the rolling, never more than stops it in this step.
 		float fx = driveForce - Mathf.Sign(vx) * Mathf.Min(share * Mathf.Abs(vx) / dt, (brake * grip + rolling) * load);
-		Vector3 f = fwd * fx - side * (vy * share / dt * 0.5f);
+		// Sideways the tyre pulls by its slip angle (cornering stiffness per radian of the load), never more than stops the slide.
+		float fy = Mathf.Min(Mathf.Abs(vy) * share / dt * 0.5f, cornering * load * Mathf.Atan2(Mathf.Abs(vy), Mathf.Abs(vx)));
+		Vector3 f = fwd * fx - side * (Mathf.Sign(vy) * fy);
 		if (f.magnitude > load * grip) f *= load * grip / f.magnitude;
 		slipVelo = Mathf.Abs(vy);
 		body.AddForceAtPosition(up * load + f, pos);
