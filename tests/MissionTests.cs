@@ -175,4 +175,24 @@ public class MissionTests
 		log = p.Do("hold throttle 4", "tilt 1 0 -1", "wait 0.5", "wait 1", "wait 2");
 		foreach (var e in new[] { "+ sound snd_skid", "+ particles smoke_RL", "+ sound snd_blink_loop" }) Assert.Contains(e, log);
 	}
+
+	[Fact]
+	public void ASecretCardIsCollectedOnTheWayCountedOnVictoryAndTheTwelfthUnlocksLaw()
+	{
+		var p = Level("Carpark_Common", "sys_sct=11");
+		string log = p.Do("wait 4", Park);
+		Assert.Contains("+ text gui_card_collected_caption: \"Secret card found\"", log);
+		Assert.Equal(11, PlayerPrefs.GetInt("sys_sct"));
+		log = p.Do(Stop, "wait 4", "wait 2");
+		Assert.Contains("+ text gui_card_success_caption: \"Secret card saved\"", log);
+		Assert.Contains("Law UNLOCKED!", log);
+		Assert.Equal(12, PlayerPrefs.GetInt("sys_sct"));
+		p.Do("tap Restart");
+		Assert.Null(GameObject.Find("secretCard"));
+
+		p = Level("Carpark_Common", "_io_set_Difficulty=2");
+		log = p.Do("wait 4", Park, "hold reverse 5", "wait 1");
+		Assert.Contains("+ text gui_card_failed_caption: \"Secret card lost\"", log);
+		Assert.False(PlayerPrefs.HasKey("sys_sct"));
+	}
 }
