@@ -196,3 +196,74 @@ public class MissionTests
 		Assert.False(PlayerPrefs.HasKey("sys_sct"));
 	}
 }
+
+/// <summary>The rules the missions rest on: lives and group by difficulty, car and mission; rank and its saving; zone precision; pedal gears.</summary>
+public class MissionRulesTests
+{
+	static LevelController Logic { get { return GameObject.Find("_logic").GetComponent<LevelController>(); } }
+	static Drivetrain Gears { get { return GameObject.Find("Player/Car").GetComponent<Drivetrain>(); } }
+
+	[Fact]
+	public void LivesFollowTheDifficultyAndTheChannelGroupTheCarAndTheMissionsParity()
+	{
+		MissionTests.Level("Carpark_Common", "_io_set_Difficulty=0").Do("step 1");
+		Assert.Equal(6, Logic.lifes);
+		MissionTests.Level("Carpark_Common", "_io_set_Difficulty=2").Do("step 1");
+		Assert.Equal(1, Logic.lifes);
+		MissionTests.Level("Channel_B", "_io_TE=1", "_io_LC=3", "_io_LM=4", "_io_set_Difficulty=2").Do("step 1");
+		Assert.Equal(3, Logic.lifes);
+		Assert.NotNull(GameObject.Find("Mission_6"));
+		Assert.Null(GameObject.Find("Mission_5"));
+		MissionTests.Level("Channel_C", "_io_TE=1", "_io_LC=6", "_io_LM=5").Do("step 1");
+		Assert.NotNull(GameObject.Find("Mission_11"));
+		Assert.Null(GameObject.Find("Mission_12"));
+	}
+
+	[Fact]
+	public void TheRankFallsWithLostLivesAndIsSavedOnlyWhenBetterOrAtAHigherDifficulty()
+	{
+		var p = MissionTests.Level("Carpark_Common", "Common_0_1=2", "Common_0_1_d=2");
+		p.Do("wait 4");
+		Logic.lifes = 2;
+		p.Do("hold throttle 3", "hold brake 1", "wait 4", "wait 2");
+		Assert.Equal(3, Logic.determinedRank);
+		Assert.Equal(3, PlayerPrefs.GetInt("Common_0_1"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Common_0_1_d"));
+		p = MissionTests.Level("Carpark_Common", "Common_0_1=4", "Common_0_1_d=2");
+		Assert.Contains("Not saved because the acutal difficulty '1' is lower than saved difficulty '2'.", p.Do("wait 4", "hold throttle 3", "hold brake 1", "wait 4", "wait 2"));
+		Assert.Equal(2, PlayerPrefs.GetInt("Common_0_1_d"));
+		p = MissionTests.Level("Carpark_Common", "Common_0_1=4", "_io_set_Difficulty=2");
+		p.Do("wait 4", "hold throttle 3", "hold brake 1", "wait 4", "wait 2");
+		Assert.Equal(4, Logic.determinedRank);
+		Assert.Equal(2, PlayerPrefs.GetInt("Common_0_1_d"));
+	}
+
+	[Fact]
+	public void AParkingZoneTakesACarOffByItsDifficultysPrecision()
+	{
+		foreach (var (difficulty, parked) in new[] { (0, true), (1, false) })
+		{
+			var p = MissionTests.Level("Carpark_Common", "_io_set_Difficulty=" + difficulty);
+			p.Do("wait 4");
+			GameObject.Find("zone_1").transform.position += new Vector3(0, 0, 0.45f);
+			p.Do("hold throttle 3", "hold brake 1", "wait 4");
+			Assert.Equal(parked, Logic.levelHasFinished);
+		}
+	}
+
+	[Fact]
+	public void PedalsBrakeAgainstTheMotionBeforeTheyShiftThroughNeutral()
+	{
+		var p = MissionTests.Level("Carpark_Common", "_io_LM=3");
+		p.Do("wait 4", "hold throttle 2");
+		Assert.Equal(2, Gears.gear);
+		Assert.Contains("+ light brake_lights", p.Do("hold reverse 0.3"));
+		Assert.Equal(2, Gears.gear);
+		p.Do("hold reverse 2");
+		Assert.Equal(0, Gears.gear);
+		Assert.Contains("+ light brake_lights", p.Do("hold throttle 0.1"));
+		Assert.Equal(0, Gears.gear);
+		p.Do("hold throttle 2");
+		Assert.Equal(2, Gears.gear);
+	}
+}
