@@ -39,6 +39,7 @@ namespace Host
 		{
 			var logic = Obj("_logic");
 			var lc = logic.AddComponent<LevelController>();
+			lc.lsa = Options.Current.Stats;
 			lc.Missions = Enumerable.Range(0, groups).Select(i => new LevelController.Mission { Name = "Mission " + (i + 1), Group = Group(i) }).ToArray();
 			Obj("startPos");
 			Paint(Obj("arrowMarker", null, new Vector3(0, 1.25f, ParkZ)));

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -64,5 +65,21 @@ public class AdTests
 		p.Do("wait 1.5");
 		IO.LogActionCall("", ActionName.Fasche);
 		Assert.Empty(GameObject.FindObjectsOfType(typeof(wsBackgroundRequest)));
+	}
+
+	[Fact]
+	public void LevelEventsAreCountedAndAfterTwoRestartsAnInterstitialIsShownAtTheLevelsEnd()
+	{
+		using var server = new LocalServer();
+		var p = MissionTests.Level("Carpark_Common", "_io_set_Difficulty=2");
+		p = new Play("Carpark_Common", p.Data, "--stats", server.Address + "stats");
+		const string crash = "hold reverse 2.5";
+		Assert.DoesNotContain("[interstitial]", p.Do("wait 4", crash, "wait 1", "tap Restart", "wait 4", crash, "wait 1", "tap Restart"));
+		Assert.Equal(2, IO.Settings.Aic);
+		Assert.Contains("[interstitial] shown", p.Do("wait 4", crash, "wait 1"));
+		Assert.Equal(0, IO.Settings.Aic);
+		p.Do("tap Restart", "wait 4", "key P", "tap Exit", "wait 0.1");
+		string level = "/stats?t=l&g=pr3d&c=1&w=0&l=1&s=";
+		Assert.Equal(new[] { "Start", "Fail", "RestartOnFail", "Start", "Fail", "RestartOnFail", "Start", "Fail", "RestartOnFail", "Start", "Cancel" }, server.Requests.ToArray().Select(r => r.Replace(level, "")));
 	}
 }
