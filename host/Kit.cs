@@ -75,7 +75,7 @@ namespace Host
 		public static void RegisterCommonAssets()
 		{
 			Engine.RegisterAssets("Fonts", (path, type) => new Font(path.Substring(6)) { fontSize = 24 });
-			foreach (var folder in new[] { "Interface", "Textures", "CPLM", "CPLM/LRAM", "UI", "UI/Global" })
+			foreach (var folder in new[] { "Interface", "Textures", "UI", "UI/Global" })
 				Engine.RegisterAssets(folder, (path, type) => type == typeof(Font) ? (UnityEngine.Object)new Font(path) : Blank(path.Substring(path.LastIndexOf('/') + 1)));
 			Engine.RegisterAssets("Materials", (path, type) => new Material((Shader)null) { name = path.Substring(10) });
 			Engine.RegisterAssets("Prefabs/Gui", (path, type) => Prefabs.TryGetValue(path.Substring(12), out var build) ? build() : null);

@@ -225,6 +225,7 @@ namespace Host
 			Text("Question", question, 0.5f, 0.7f, 24);
 			Tex("Yes", 0.755f, 0.375f, 300, 120);
 			Tex("Skip", 0.245f, 0.375f, 300, 120);
+			WorldScenes.Steer();
 		}
 	}
 }

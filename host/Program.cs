@@ -63,6 +63,7 @@ namespace Host
 			MenuScenes.Register();
 			TutorialScenes.Register();
 			MissionScenes.Register();
+			WorldScenes.Register();
 			Engine.LoadScene(o.Scene);
 			Engine.Step();
 			lastState = State();
@@ -156,10 +157,10 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && Shown(text) && text.text.Length > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
+				if (text != null && Shown(text) && text.text.Length > 0 && text.color.a > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
 				var tex = g.GetComponent<GUITexture>();
 				if (tex != null && Shown(tex) && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()) + (tex.texture != null && tex.texture.name != g.name ? " " + tex.texture.name : ""));
-				foreach (var e in Effects(g)) lines.Add("  " + e);
+				foreach (var e in Effects(g).Concat(WorldScenes.Seen(g, true))) lines.Add("  " + e);
 			}
 			foreach (var c in Engine.Objects.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled))
 				lines.Add(string.Format(CultureInfo.InvariantCulture, "  camera {0} at {1} facing {2} fov {3:0}", c.name, c.transform.position, c.transform.eulerAngles, c.fieldOfView));
@@ -176,10 +177,10 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && Shown(text) && text.text.Length > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
+				if (text != null && Shown(text) && text.text.Length > 0 && text.color.a > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
 				var tex = g.GetComponent<GUITexture>();
 				if (tex != null && Shown(tex) && tex.color.a > 0) s.Add("texture " + g.name);
-				s.AddRange(Effects(g));
+				s.AddRange(Effects(g).Concat(WorldScenes.Seen(g, false)));
 			}
 			return s;
 		}

@@ -137,7 +137,8 @@ public class MissionTests
 	[Fact]
 	public void ACrashCostsOneLifeAndKnocksTheObstacleAwayAndGettingStuckFails()
 	{
-		var p = Level("Carpark_Common");
+		// in the channel the road ends at the water (the car park goes on down its ramp)
+		var p = Level("Channel_A");
 		var cone = Object.FindObjectOfType<ObstacleController>();
 		string log = p.Do("wait 4", "hold reverse 2.5");
 		Assert.Contains("+ text Lifes_attachedText: \"2\"", log);

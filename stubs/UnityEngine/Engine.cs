@@ -92,6 +92,7 @@ namespace UnityEngine
 			if (c.destroyed) return;
 			if (!c.awoken) { c.awoken = true; if (c is MonoBehaviour) Messages.Send(c, "Awake"); }
 			if (c is AudioSource a && a.playOnAwake && a.enabled) a.Play();
+			if (c is Animation an && an.playAutomatically && an.enabled) an.Play();
 			if (c is Behaviour b && b.enabled && !c.destroyed)
 			{
 				if (b is MonoBehaviour) Messages.Send(b, "OnEnable");
