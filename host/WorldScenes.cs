@@ -19,7 +19,7 @@ namespace Host
 	static class WorldScenes
 	{
 		/// <summary>The car park ramp: steps of this drop, 2 m long, beyond the deck's end at z 80.</summary>
-		public const float StepDrop = 0.12f;
+		const float StepDrop = 0.12f;
 
 		/// <summary>What each world piece shows, by its object; with numbers (flow, intensity, alpha) for the full listing.</summary>
 		static readonly Dictionary<GameObject, Func<GameObject, bool, string>> shown = new Dictionary<GameObject, Func<GameObject, bool, string>>();
@@ -53,11 +53,13 @@ namespace Host
 			art.Capable = UiTextureBuilder.Capabilities.LowMedHigh; art.AnchorAt = UiTextureBuilder.Anchors.CenterTop; art.SubPath = "Hud"; art.TexName = "start_banner";
 			var slide = banner.AddComponent<UiShwubble>();
 			slide.AlongAxis = UiShwubble.ShwubbleAxis.Vertical; slide.StartPosition = 1.2f; slide.TravelDuration = 0.8f;
+			// its clip plays by itself; when it is over, the banner goes
 			banner.AddComponent<Animation>().AddClip(new AnimationClip("start_banner", 3), "start_banner");
 			banner.AddComponent<DestroyAfterAnim>();
 			var time = Text("showTime", "", 0.99f, 0.66f, 0, null, TextAnchor.MiddleRight).gameObject;
 			time.AddComponent<ShowTime>();
 			TextSize(time, 12);
+			// the collider view draws its boxes only in the editor, the screen overlay has no members: neither shows here
 			var view = Add<ShowAllCollider>("colliderView");
 			view.showBoxCollider = true; view.BoxColliderColor = Color.green;
 			Add<ScreenOverlayControl>("screenOverlay");
