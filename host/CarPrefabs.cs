@@ -91,6 +91,7 @@ namespace Host
 			snd.blinker = new CarSoundController.BlinkAudio { On = A("blink_on", 0.2f, false).source, Off = A("blink_off", 0.2f, false).source, Loop = A("blink_loop", 0.8f).source };
 			// the wind plays from the start, its volume rising with the speed
 			snd.allSources = car.GetComponentsInChildren<AudioSource>().Where(s => s != snd.StartEngine.source && s != snd.Wind.source).ToArray();
+			if (name == "Law") TrafficScenes.Siren(root, car, cam.transform);
 			return root;
 		}
 

@@ -119,6 +119,7 @@ namespace Host
 				Lang("goldTime", "Gold time missed", "Goldzeit verpasst", "Temps d'or manqué", "Золотое время упущено"),
 				Lang("stuck", "The car got stuck", "Das Auto steckt fest", "La voiture est coincée", "Машина застряла"),
 			};
+			TrafficScenes.Add();
 		}
 
 		/// <summary>A mission group, inactive until LevelController keeps it: kind 0 parks ahead; kind 1 passes a

@@ -27,8 +27,8 @@ public class NpcCarController : CarController {
 		if (gearTask != GearTask.Automatic) {
 			// Gear 1 counts as neutral and 0 as reverse; Drive steps up until gear 2, then returns
 			// to Automatic.
-			if (gearTask == GearTask.Drive && drivetrain.gear < 2) {targetGear++;} else {gearTask = GearTask.Automatic;}
-			if (gearTask == GearTask.Neutral && drivetrain.gear != 1) {if (drivetrain.gear > 1) {targetGear--;} else {targetGear++;}} else {gearTask = GearTask.Automatic;}
+			if (gearTask == GearTask.Drive && drivetrain.gear < 2) {targetGear++;} else if (gearTask == GearTask.Drive) {gearTask = GearTask.Automatic;}
+			if (gearTask == GearTask.Neutral && drivetrain.gear != 1) {if (drivetrain.gear > 1) {targetGear--;} else {targetGear++;}} else if (gearTask == GearTask.Neutral) {gearTask = GearTask.Automatic;}
 		}
 		if (gearTask == GearTask.Reverse) {drivetrain.gear = 0;}
 	}

@@ -137,8 +137,8 @@ public class NpcSimpleController : MonoBehaviour
 			ended = true;
 			switch (onContact)
 			{
-				case ContactCollection.Hold: 		hold();			break;
-				case ContactCollection.HoldBlink: 	hold();			break;
+				case ContactCollection.Hold: 		task = TaskCollection.Hold;	break;
+				case ContactCollection.HoldBlink: 	task = TaskCollection.Hold;	break;
 				case ContactCollection.Park: 		park();			break;
 				case ContactCollection.ParkBlink: 	park();			break;
 				case ContactCollection.MakeStatic: 	StartCoroutine(makeStatic());			break;
@@ -360,6 +360,7 @@ public class NpcSimpleController : MonoBehaviour
 	
 	IEnumerator wpContinue(TaskCollection targetTask)
 	{
+		int reached = targetedWaypoint;
 		if (targetTask != task)
 		{
 			yield return new WaitForSeconds(directives.fwdRvsSwitchTime);
@@ -367,7 +368,7 @@ public class NpcSimpleController : MonoBehaviour
 		}
 
 		// Clamped, so the last waypoint keeps being targeted instead of wrapping.
-		targetedWaypoint = Mathf.Clamp(waypoints[targetedWaypoint].autoID + 1, 0, waypoints.Length - 1);
+		targetedWaypoint = Mathf.Clamp(waypoints[reached].autoID + 1, 0, waypoints.Length - 1);
 	}
 
 	IEnumerator wpWait(bool fwd)
