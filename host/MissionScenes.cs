@@ -121,6 +121,7 @@ namespace Host
 				Lang("stuck", "The car got stuck", "Das Auto steckt fest", "La voiture est coincée", "Машина застряла"),
 			};
 			WorldScenes.Mission(theme);
+			TrafficScenes.Add();
 		}
 
 		/// <summary>A mission group, inactive until LevelController keeps it: kind 0 parks ahead; kind 1 passes a
