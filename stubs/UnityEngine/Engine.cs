@@ -54,6 +54,7 @@ namespace UnityEngine
 			pendingScene = null; PendingAsync = null; QuitRequested = false; OpenedUrls.Clear(); Log.Clear();
 			Time.Reset(); fixedTime = 0; Input.Reset(); AudioListener.volume = 1; Physics.Reset();
 			Application.loadedLevel = -1; Application.loadedLevelName = "";
+			QualitySettings.currentLevel = 1; LightmapSettings.lightmaps = new LightmapData[0]; Random.InitState(Random.DefaultSeed);
 			Directory.CreateDirectory(Application.persistentDataPath);
 			PlayerPrefs.Load();
 		}
@@ -379,7 +380,7 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static int currentLevel { get; private set; } = 1;
+		public static int currentLevel { get; internal set; } = 1;
 		public static string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		public static void SetQualityLevel(int level) { currentLevel = level; Engine.Print("[quality] level " + level); }
 		public static int GetQualityLevel() { return currentLevel; }

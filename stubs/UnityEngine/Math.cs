@@ -435,7 +435,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		const int DefaultSeed = 12345;
+		internal const int DefaultSeed = 12345;
 		static global::System.Random rng = new global::System.Random(DefaultSeed);
 		static int currentSeed = DefaultSeed;
 		public static int seed { get => currentSeed; set => InitState(value); }
