@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-	public enum DebugLocation { NONE, EEA, NOT_EEA, TESTDEVICES }
+	public enum DebugLocation { NOT_EEA, TESTDEVICES }
 
 	public sealed class AdConsentInfo
 	{

@@ -28,8 +28,6 @@ namespace UnityEngine
 		/// <summary>Length of one frame in simulated seconds.</summary>
 		public static float FrameTime = 0.02f;
 		public static bool QuitRequested { get; internal set; }
-		public static readonly List<string> OpenedUrls = new List<string>();
-		public static readonly List<string> Log = new List<string>();
 		public static TextWriter Out = Console.Out;
 		/// <summary>Called after each Physics step of FixedUpdate (set by the physics part).</summary>
 		internal static Action<float> PhysicsStep = dt => Physics.Simulate(dt);
@@ -40,18 +38,11 @@ namespace UnityEngine
 		/// <summary>Serves Resources.Load for paths below a folder, e.g. "Fonts" or "Prefabs/Cars".</summary>
 		public static void RegisterAssets(string folder, Func<string, Type, Object> load) { assetFolders[folder.TrimEnd('/')] = load; }
 
-		/// <summary>Builds a prefab: objects made inside <paramref name="build"/> stay outside the scene.</summary>
-		public static GameObject BuildAsset(Func<GameObject> build)
-		{
-			bool was = BuildingAsset; BuildingAsset = true;
-			try { return build(); } finally { BuildingAsset = was; }
-		}
-
 		/// <summary>Forgets every object, asset and setting of the loop (a fresh start of the program).</summary>
 		public static void Reset()
 		{
 			objects.Clear(); pendingDestroy.Clear(); toStart.Clear(); Coroutines.Clear(); assets.Clear();
-			pendingScene = null; PendingAsync = null; QuitRequested = false; OpenedUrls.Clear(); Log.Clear();
+			pendingScene = null; PendingAsync = null; QuitRequested = false;
 			Time.Reset(); fixedTime = 0; Input.Reset(); AudioListener.volume = 1; Physics.Reset();
 			Application.loadedLevel = -1; Application.loadedLevelName = "";
 			QualitySettings.currentLevel = 1; LightmapSettings.lightmaps = new LightmapData[0]; Random.InitState(Random.DefaultSeed);
@@ -150,7 +141,7 @@ namespace UnityEngine
 		internal static Object Clone(Object original, Vector3? pos, Quaternion? rot)
 		{
 			GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
-			if (srcRoot == null) return original is ICloneableAsset a ? a.CloneAsset() : original;
+			if (srcRoot == null) return original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var srcs = srcRoot.transform.SelfAndDescendants().ToList();
 			bool was = BuildingAsset; BuildingAsset = false;
@@ -287,34 +278,29 @@ namespace UnityEngine
 			try { return load(path, type); } finally { BuildingAsset = was; }
 		}
 
-		internal static void Print(string line) { Log.Add(line); Out.WriteLine(line); }
+		internal static void Print(string line) { Out.WriteLine(line); }
 	}
-
-	internal interface ICloneableAsset { Object CloneAsset(); }
 
 	public static class Time
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta; } }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static float timeSinceLevelLoad { get; internal set; }
-		public static int frameCount { get; private set; }
 		internal static bool inFixed;
 		static float frameDelta;
 
-		internal static void Reset() { time = 0; frameDelta = 0; unscaledDeltaTime = 0; realtimeSinceStartup = 0; timeScale = 1; timeSinceLevelLoad = 0; frameCount = 0; fixedDeltaTime = 0.02f; }
+		internal static void Reset() { time = 0; frameDelta = 0; realtimeSinceStartup = 0; timeScale = 1; timeSinceLevelLoad = 0; fixedDeltaTime = 0.02f; }
 		internal static void BeginFrame(float dt)
 		{
-			unscaledDeltaTime = dt; realtimeSinceStartup += dt;
-			frameDelta = dt * timeScale; time += frameDelta; timeSinceLevelLoad += frameDelta; frameCount++;
+			realtimeSinceStartup += dt;
+			frameDelta = dt * timeScale; time += frameDelta; timeSinceLevelLoad += frameDelta;
 		}
 	}
 
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown }
-	public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer, WindowsPlayer }
 
 	public static class Application
 	{
@@ -322,8 +308,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = "";
 		public static string persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "data");
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static RuntimePlatform platform = RuntimePlatform.Android;
-		public static bool isEditor { get { return false; } }
 
 		public static void LoadLevel(string name) { Engine.RequestScene(name); }
 		public static void LoadLevel(int index)
@@ -340,7 +324,7 @@ namespace UnityEngine
 			return op;
 		}
 		public static void Quit() { PlayerPrefs.Flush(); Engine.Print("[quit]"); Engine.QuitRequested = true; }
-		public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Engine.Print("[open url] " + url); }
+		public static void OpenURL(string url) { Engine.Print("[open url] " + url); }
 	}
 
 	/// <summary>A scene load in the background: progress rises to 0.9 over a few frames, then the scene
@@ -365,25 +349,17 @@ namespace UnityEngine
 	{
 		public static int width = 1280;
 		public static int height = 720;
-		public static float dpi = 160;
-		public static bool fullScreen = true;
-		public static int sleepTimeout;
 	}
 
 	public static class SystemInfo
 	{
 		public static int systemMemorySize = 2048;
-		public static string deviceUniqueIdentifier = "0000000000000000";
-		public static string deviceModel = "Host";
-		public static string operatingSystem = "Host";
 	}
 
 	public static class QualitySettings
 	{
 		public static int currentLevel { get; internal set; } = 1;
-		public static string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		public static void SetQualityLevel(int level) { currentLevel = level; Engine.Print("[quality] level " + level); }
-		public static int GetQualityLevel() { return currentLevel; }
 	}
 
 	public static class Debug
@@ -391,16 +367,13 @@ namespace UnityEngine
 		public static void Log(object message) { Engine.Print(Convert.ToString(message, CultureInfo.InvariantCulture)); }
 		public static void LogWarning(object message) { Engine.Print("Warning: " + message); }
 		public static void LogError(object message) { Engine.Print("Error: " + message); }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color color) { }
 	}
 
 	public static class Gizmos
 	{
 		public static Color color;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
 	public static class Resources

@@ -8,19 +8,15 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextAlignment { Left, Center }
+	public enum ScaleMode { StretchToFill }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public class GUIElement : Behaviour
 	{
 		/// <summary>The element's rectangle in screen pixels (origin bottom left).</summary>
 		public virtual Rect GetScreenRect() { return new Rect(); }
 		public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(new Vector2(screenPosition.x, screenPosition.y)); }
-		public bool HitTest(Vector3 screenPosition, Camera camera) { return HitTest(screenPosition); }
 	}
 
 	public sealed class GUITexture : GUIElement
@@ -44,13 +40,10 @@ namespace UnityEngine
 		public Font font;
 		public Material material = new Material((Shader)null);
 		public int fontSize;
-		public FontStyle fontStyle;
 		public TextAnchor anchor;
 		public TextAlignment alignment;
 		public Vector2 pixelOffset;
 		public float lineSpacing = 1f;
-		public float tabSize = 4f;
-		public bool richText = true;
 		public Color color { get { return material.color; } set { material.color = value; } }
 
 		/// <summary>A text box from the font size and the text's longest line, placed by the anchor.</summary>
@@ -72,7 +65,6 @@ namespace UnityEngine
 	{
 		public Material material = new Material((Shader)null);
 		public int fontSize;
-		public Font() { }
 		public Font(string name) { this.name = name; }
 	}
 
@@ -80,20 +72,16 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
-		public int anisoLevel;
 	}
 
 	public class Texture2D : Texture
 	{
 		internal Color32[] pixels;
-		public TextureFormat format { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			pixels = new Color32[width * height];
 		}
 
@@ -134,9 +122,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Color GetPixel(int x, int y) { var c = pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 		public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = new Color32((byte)(c.r * 255), (byte)(c.g * 255), (byte)(c.b * 255), (byte)(c.a * 255)); }
-		public void Apply() { }
 	}
 
 	public struct Color32
@@ -145,10 +131,7 @@ namespace UnityEngine
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 	}
 
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-	}
+	public class Shader : Object { }
 
 	public class Material : Object
 	{
@@ -165,13 +148,12 @@ namespace UnityEngine
 		public void SetTexture(string prop, Texture t) { props[prop] = t; }
 		public float GetFloat(string prop) { return props.TryGetValue(prop, out var v) ? (float)v : 0f; }
 		public void SetFloat(string prop, float f) { props[prop] = f; }
-		public bool HasProperty(string prop) { return true; }
 	}
 
 	/// <summary>One immediate-mode draw, kept for the screen listing.</summary>
 	public sealed class GuiDraw
 	{
-		public Rect rect; public string texture; public Matrix4x4 matrix; public Color color;
+		public Rect rect; public string texture; public Matrix4x4 matrix;
 		public override string ToString() { return "draw " + texture + " at " + rect + (matrix.Equals(Matrix4x4.identity) ? "" : " (rotated)"); }
 	}
 
@@ -179,18 +161,16 @@ namespace UnityEngine
 	{
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static Color color = Color.white;
-		public static int depth;
-		public static bool enabled = true;
 		/// <summary>The draws of the last frame's OnGUI calls.</summary>
 		public static readonly List<GuiDraw> Draws = new List<GuiDraw>();
 
 		internal static void BeginFrame() { Draws.Clear(); }
-		internal static void BeginCall() { matrix = Matrix4x4.identity; color = Color.white; depth = 0; enabled = true; }
+		internal static void BeginCall() { matrix = Matrix4x4.identity; color = Color.white; }
 
 		public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode mode)
 		{
-			Draws.Add(new GuiDraw { rect = position, texture = image == null ? "(none)" : image.name, matrix = matrix, color = color });
+			Draws.Add(new GuiDraw { rect = position, texture = image == null ? "(none)" : image.name, matrix = matrix });
 		}
 	}
 

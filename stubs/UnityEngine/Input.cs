@@ -16,39 +16,29 @@ namespace UnityEngine
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, LeftShift = 304, Menu = 319
+		Escape = 27, Alpha1 = 49, P = 112
 	}
 
 	public static class Input
 	{
 		static readonly List<Touch> touchList = new List<Touch>();
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
 
 		public static Vector3 mousePosition { get; set; }
 		public static Vector3 acceleration { get; set; } = new Vector3(0, 0, -1);
-		public static bool multiTouchEnabled = true;
 		public static int touchCount { get { return touchList.Count; } }
-		public static Touch[] touches { get { return touchList.ToArray(); } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
 		public static bool GetMouseButton(int b) { return mouseHeld[b]; }
 		public static bool GetMouseButtonDown(int b) { return mouseDown[b]; }
 		public static bool GetMouseButtonUp(int b) { return mouseUp[b]; }
-		public static bool GetKey(KeyCode k) { return held.Contains(k); }
-		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown[0]; } }
 		public static float GetAxis(string axis) { return axes.TryGetValue(axis, out var v) ? v : 0f; }
 
 		// The host's side: what the player does in the coming frame.
@@ -57,15 +47,15 @@ namespace UnityEngine
 		{
 			int i = touchList.FindIndex(t => t.fingerId == fingerId);
 			var prev = i >= 0 ? touchList[i].position : position;
-			var t = new Touch { fingerId = fingerId, position = position, deltaPosition = position - prev, phase = phase, tapCount = 1, deltaTime = Time.deltaTime };
+			var t = new Touch { fingerId = fingerId, position = position, deltaPosition = position - prev, phase = phase };
 			if (i >= 0) touchList[i] = t; else touchList.Add(t);
 			if (fingerId != 0) return;
 			mousePosition = new Vector3(position.x, position.y, 0);
 			if (phase == TouchPhase.Began) { mouseDown[0] = true; mouseHeld[0] = true; }
 			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) { mouseUp[0] = true; mouseHeld[0] = false; }
 		}
-		public static void PressKey(KeyCode k) { down.Add(k); held.Add(k); }
-		public static void ReleaseKey(KeyCode k) { held.Remove(k); up.Add(k); }
+		public static void PressKey(KeyCode k) { }
+		public static void ReleaseKey(KeyCode k) { up.Add(k); }
 		public static void SetAxis(string axis, float value) { axes[axis] = value; }
 
 		/// <summary>After a frame: ended touches go, the others stand still, down/up flags clear.</summary>
@@ -73,10 +63,10 @@ namespace UnityEngine
 		{
 			touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < touchList.Count; i++) { var t = touchList[i]; t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
-			down.Clear(); up.Clear();
+			up.Clear();
 			Array.Clear(mouseDown, 0, 3); Array.Clear(mouseUp, 0, 3);
 		}
-		internal static void Reset() { touchList.Clear(); held.Clear(); down.Clear(); up.Clear(); axes.Clear(); Array.Clear(mouseHeld, 0, 3); EndFrame(); acceleration = new Vector3(0, 0, -1); mousePosition = Vector3.zero; }
+		internal static void Reset() { touchList.Clear(); up.Clear(); axes.Clear(); Array.Clear(mouseHeld, 0, 3); EndFrame(); acceleration = new Vector3(0, 0, -1); mousePosition = Vector3.zero; }
 	}
 
 	public static class PlayerPrefs
@@ -88,16 +78,8 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; dirty = true; }
-		public static void SetFloat(string key, float value) { values[key] = value; dirty = true; }
-		public static void SetString(string key, string value) { values[key] = value ?? ""; dirty = true; }
 		public static void DeleteKey(string key) { dirty |= values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); dirty = true; }
-		public static void Save() { dirty = true; Flush(); }
 
 		/// <summary>All keys with their values, for the host's listing.</summary>
 		public static IEnumerable<KeyValuePair<string, object>> All { get { return values.ToList(); } }

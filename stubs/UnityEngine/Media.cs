@@ -22,7 +22,6 @@ namespace UnityEngine
 			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
 		}
 		public bool SetData(float[] values, int offsetSamples) { Array.Copy(values, 0, data, offsetSamples * channels, Math.Min(values.Length, data.Length - offsetSamples * channels)); return true; }
-		public bool GetData(float[] values, int offsetSamples) { Array.Copy(data, offsetSamples * channels, values, 0, Math.Min(values.Length, data.Length - offsetSamples * channels)); return true; }
 		internal float Sample(int index, int channel) { return index >= 0 && index < samples ? data[index * channels + Math.Min(channel, channels - 1)] : 0f; }
 	}
 
@@ -38,7 +37,6 @@ namespace UnityEngine
 		public bool loop;
 		public bool mute;
 		public bool playOnAwake = true;
-		public float minDistance = 1f, maxDistance = 500f, panLevel = 1f, spread, dopplerLevel = 1f, priority = 128;
 
 		public bool isPlaying
 		{
@@ -58,12 +56,8 @@ namespace UnityEngine
 		public int timeSamples { get { return current == null ? 0 : (int)(time * current.frequency); } }
 
 		public void Play() { current = clip; playing = current != null; startedAt = Time.realtimeSinceStartup; pausedPosition = -1; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { playing = false; pausedPosition = -1; }
 		public void Pause() { if (isPlaying) { pausedPosition = time; playing = false; } }
-		public void UnPause() { if (pausedPosition >= 0) { playing = true; time = pausedPosition; pausedPosition = -1; } }
-		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Engine.Print("[sound] " + name + ": " + c.name); }
 
 		/// <summary>The samples being played now, the newest last, scaled by volume and the listener.</summary>
 		public void GetOutputData(float[] samples, int channel)
@@ -82,7 +76,6 @@ namespace UnityEngine
 	public static class AudioListener
 	{
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class Renderer : Component
@@ -90,12 +83,8 @@ namespace UnityEngine
 		Material[] mats = new Material[0];
 		bool own;
 		public bool enabled = true;
-		public bool castShadows = true, receiveShadows = true;
 		public int lightmapIndex = -1;
-		public Vector4 lightmapTilingOffset;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; own = false; } }
-		public Material[] sharedMaterials { get { return mats; } set { mats = value ?? new Material[0]; own = false; } }
 		/// <summary>Like the engine, the first access gives this renderer its own copies of the materials.</summary>
 		public Material material { get { return materials.Length > 0 ? mats[0] : null; } set { sharedMaterial = value; own = true; } }
 		public Material[] materials
@@ -105,29 +94,18 @@ namespace UnityEngine
 		}
 	}
 	public class MeshRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
 
-	public enum LightType { Spot, Directional, Point }
-	public sealed class Light : Behaviour
-	{
-		public Color color = Color.white;
-		public float intensity = 1f, range = 10f, spotAngle = 30f;
-		public LightType type = LightType.Point;
-	}
+	public sealed class Light : Behaviour { }
 
 	public sealed class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
-		public Rect rect = new Rect(0, 0, 1, 1);
-		public bool orthographic;
-		public static Camera main { get { return Engine.Objects.Where(g => g.tag == "MainCamera").Select(g => g.camera).FirstOrDefault(c => c != null && c.enabled); } }
 		/// <summary>The camera being drawn; here the first enabled camera of the scene.</summary>
 		public static Camera current { get { return Engine.Objects.Select(g => g.camera).FirstOrDefault(c => c != null && c.enabled); } }
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public sealed class AnimationClip : Object
 	{
@@ -144,11 +122,9 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public string name { get { return clip.name; } }
 		public float speed = 1f;
-		public float weight = 1f;
 		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
 		public float time { get { return playing ? (Time.time - startedAt) * speed : 0f; } set { startedAt = Time.time - value / (speed == 0 ? 1 : speed); } }
-		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
 		internal bool Running(WrapMode owner)
 		{
 			var mode = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode != WrapMode.Default ? clip.wrapMode : owner;
@@ -169,7 +145,6 @@ namespace UnityEngine
 		public void AddClip(AnimationClip c, string newName) { c.name = newName; if (this[newName] == null) states.Add(new AnimationState { clip = c }); if (clip == null) clip = c; }
 		public AnimationState this[string n] { get { return states.FirstOrDefault(s => s.name == n) ?? (clip != null && clip.name == n ? Add(clip) : null); } }
 		AnimationState Add(AnimationClip c) { var s = new AnimationState { clip = c }; states.Add(s); return s; }
-		public int GetClipCount() { return states.Count; }
 		public bool isPlaying { get { return states.Any(s => s.Running(wrapMode)); } }
 		public bool IsPlaying(string n) { var s = this[n]; return s != null && s.Running(wrapMode); }
 		public bool Play() { return clip != null && Play(clip.name); }
@@ -181,56 +156,27 @@ namespace UnityEngine
 			s.playing = true; s.startedAt = Time.time;
 			return true;
 		}
-		public void CrossFade(string n) { Play(n); }
-		public void CrossFade(string n, float fade) { Play(n); }
 		public void Stop() { foreach (var s in states) s.playing = false; }
-		public void Stop(string n) { var s = this[n]; if (s != null) s.playing = false; }
-		public void Rewind() { foreach (var s in states) s.startedAt = Time.time; }
-		public void Rewind(string n) { var s = this[n]; if (s != null) s.startedAt = Time.time; }
-		public void Sample() { }
 		public System.Collections.IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 	}
 
 	public sealed class ParticleSystem : Component
 	{
-		bool playing;
-		public float emissionRate = 10f, startSize = 1f, startSpeed = 1f, startLifetime = 1f;
-		public Color startColor = Color.white;
-		public bool enableEmission = true, loop = true, playOnAwake = true;
-		public int particleCount { get; private set; }
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public void Play() { playing = true; }
-		public void Stop() { playing = false; }
-		public void Clear() { particleCount = 0; }
-		public void Emit(int count) { particleCount += count; }
-		public int GetParticles(Particle[] particles) { return 0; }
-		public void SetParticles(Particle[] particles, int size) { particleCount = size; }
+		public float emissionRate = 10f;
+		public bool enableEmission = true;
 	}
 
-	public struct Particle
-	{
-		public Vector3 position, velocity;
-		public float size, lifetime, startLifetime, rotation;
-		public Color color;
-	}
+	public struct Particle { }
 
 	public sealed class LightmapData
 	{
-		public Texture2D lightmapFar, lightmapNear;
+		public Texture2D lightmapFar;
 	}
 
 	public static class LightmapSettings
 	{
 		public static LightmapData[] lightmaps = new LightmapData[0];
 	}
-
-	public sealed class Mesh : Object
-	{
-		public Vector3[] vertices = new Vector3[0];
-		public Bounds bounds;
-	}
-	public sealed class MeshFilter : Component { public Mesh mesh, sharedMesh; }
 
 	public struct Bounds
 	{
@@ -264,11 +210,9 @@ namespace UnityEngine
 		public bool isDone { get { return task.IsCompleted; } }
 		/// <summary>A coroutine that yields the request resumes on the next frame with it done, so runs repeat.</summary>
 		internal void Wait() { try { task.Wait(); } catch (AggregateException) { } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return !isDone ? null : task.IsFaulted ? (task.Exception.InnerException?.Message ?? "failed") : task.IsCanceled ? "timed out" : null; } }
 		public byte[] bytes { get { return isDone && error == null ? task.Result : new byte[0]; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-		public int size { get { return bytes.Length; } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2) { name = url }; t.LoadImage(bytes); return t; } }
 		public void Dispose() { }
 	}

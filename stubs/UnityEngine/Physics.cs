@@ -8,18 +8,13 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	[Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+	public enum RigidbodyInterpolation { None, Interpolate }
+	[Flags] public enum RigidbodyConstraints { FreezeRotation = 112 }
 
 	public struct LayerMask
 	{
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-		public int value;
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
 		/// <summary>The host names its scenes' user layers (8 to 31).</summary>
 		public static void Define(int layer, string name) { names[layer] = name; }
 	}
@@ -52,28 +47,16 @@ namespace UnityEngine
 		}
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		public override Bounds bounds { get { float r = radius * Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y), Mathf.Abs(transform.lossyScale.z)); return new Bounds(transform.TransformPoint(center), Vector3.one * 2 * r); } }
-	}
-
 	public sealed class Rigidbody : Component
 	{
 		internal Vector3 force, torque;
 		public Vector3 velocity, angularVelocity;
-		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepVelocity = 0.14f;
+		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
 		public bool useGravity = true, isKinematic, detectCollisions = true, freezeRotation;
 		public RigidbodyInterpolation interpolation;
-		public CollisionDetectionMode collisionDetectionMode;
 		public RigidbodyConstraints constraints;
 		public Vector3 centerOfMass;
-		public Vector3 inertiaTensor = Vector3.one;
-		public int solverIterationCount = 6;
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
 		public void AddForce(Vector3 f, ForceMode mode)
@@ -87,31 +70,19 @@ namespace UnityEngine
 				case ForceMode.VelocityChange: velocity += f; break;
 			}
 		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
-		public void AddRelativeForce(Vector3 f, ForceMode mode) { AddForce(transform.TransformDirection(f), mode); }
-		public void AddTorque(Vector3 t) { AddTorque(t, ForceMode.Force); }
 		public void AddTorque(Vector3 t, ForceMode mode)
 		{
 			if (isKinematic) return;
 			if (mode == ForceMode.Force) torque += t; else if (mode == ForceMode.Acceleration) torque += t * mass;
 			else angularVelocity += mode == ForceMode.Impulse ? Inertia(t) : t;
 		}
-		public void AddRelativeTorque(Vector3 t) { AddTorque(transform.TransformDirection(t)); }
 		public void AddForceAtPosition(Vector3 f, Vector3 pos) { AddForceAtPosition(f, pos, ForceMode.Force); }
 		public void AddForceAtPosition(Vector3 f, Vector3 pos, ForceMode mode)
 		{
 			AddForce(f, mode);
 			AddTorque(Vector3.Cross(pos - worldCenterOfMass, f), mode);
 		}
-		public void AddExplosionForce(float power, Vector3 center, float radius) { var d = worldCenterOfMass - center; if (d.magnitude < radius) AddForce(d.normalized * power * (1 - d.magnitude / radius), ForceMode.Impulse); }
 		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
-		public Vector3 GetRelativePointVelocity(Vector3 localPoint) { return GetPointVelocity(transform.TransformPoint(localPoint)); }
-		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
-		public bool IsSleeping() { return velocity.sqrMagnitude < sleepVelocity * sleepVelocity && angularVelocity.sqrMagnitude < 0.01f; }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion q) { transform.rotation = q; }
 
 		/// <summary>Turns a torque into a change of angular velocity by a box inertia from the colliders' size.</summary>
 		internal Vector3 Inertia(Vector3 t)
@@ -151,8 +122,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public struct ContactPoint
@@ -168,9 +137,7 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public static class Physics
@@ -178,18 +145,11 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~4;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 
-		internal static void Reset() { touching.Clear(); ignored.Clear(); gravity = new Vector3(0, -9.81f, 0); }
-		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore) { if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); } else { ignored.Remove((a, b)); ignored.Remove((b, a)); } }
+		internal static void Reset() { touching.Clear(); gravity = new Vector3(0, -9.81f, 0); }
 
 		static List<Collider> Active() { return Engine.Objects.SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToList(); }
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Raycast(origin, direction, out _, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Raycast(origin, direction, out _, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Raycast(origin, direction, out hit, distance, DefaultRaycastLayers); }
 		/// <summary>The nearest solid box along the ray, on the layers of the mask.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
@@ -252,7 +212,7 @@ namespace UnityEngine
 				{
 					Collider a = cols[i], b = cols[j];
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if ((ra == null && rb == null) || ra == rb || ignored.Contains((a, b))) continue;
+					if ((ra == null && rb == null) || ra == rb) continue;
 					Bounds ba = a.bounds, bb = b.bounds;
 					if (!Overlap(ba, bb, 0.01f)) continue;
 					now.Add((a, b));
