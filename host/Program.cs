@@ -146,7 +146,7 @@ namespace Host
 		{
 			// "1" is the digit key (Alpha1), not the KeyCode numbered 1
 			if (!Enum.TryParse("Alpha" + name, out KeyCode k) && !Enum.TryParse(name, true, out k)) { Engine.Out.WriteLine("no key " + name); return; }
-			Input.PressKey(k); Engine.Step();
+			Engine.Step();
 			for (float t = 0; t < seconds; t += Engine.FrameTime) Engine.Step();
 			Input.ReleaseKey(k); Engine.Step();
 		}

@@ -54,7 +54,6 @@ namespace UnityEngine
 			if (phase == TouchPhase.Began) { mouseDown[0] = true; mouseHeld[0] = true; }
 			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) { mouseUp[0] = true; mouseHeld[0] = false; }
 		}
-		public static void PressKey(KeyCode k) { }
 		public static void ReleaseKey(KeyCode k) { up.Add(k); }
 		public static void SetAxis(string axis, float value) { axes[axis] = value; }
 
