@@ -42,6 +42,9 @@ namespace Host
 			return t;
 		}
 
+		/// <summary>A blank placeholder material.</summary>
+		public static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
+
 		public static Texture2D Blank(string name, int w = 64, int h = 64)
 		{
 			return new Texture2D(Math.Max(1, w), Math.Max(1, h)) { name = name };
@@ -77,7 +80,7 @@ namespace Host
 			Engine.RegisterAssets("Fonts", (path, type) => new Font(path.Substring(6)) { fontSize = 24 });
 			foreach (var folder in new[] { "Interface", "Textures", "UI", "UI/Global" })
 				Engine.RegisterAssets(folder, (path, type) => type == typeof(Font) ? (UnityEngine.Object)new Font(path) : Blank(path.Substring(path.LastIndexOf('/') + 1)));
-			Engine.RegisterAssets("Materials", (path, type) => new Material((Shader)null) { name = path.Substring(10) });
+			Engine.RegisterAssets("Materials", (path, type) => Mat(path.Substring(10)));
 			Engine.RegisterAssets("Prefabs/Gui", (path, type) => Prefabs.TryGetValue(path.Substring(12), out var build) ? build() : null);
 		}
 	}

@@ -155,10 +155,10 @@ namespace Host
 			var floor = Obj("floor", null, new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>();
 			floor.size = new Vector3(30, 1, 30);
 			mm.camTarget = Obj("camTarget").transform;
-			mm.BodyMat = new Material((Shader)null) { name = "body" };
-			mm.WheelMat = new Material((Shader)null) { name = "wheels" };
-			mm.AlphaMat = new Material((Shader)null) { name = "glass" };
-			mm.DefaultMat = new Material((Shader)null) { name = "default" };
+			mm.BodyMat = Mat("body");
+			mm.WheelMat = Mat("wheels");
+			mm.AlphaMat = Mat("glass");
+			mm.DefaultMat = Mat("default");
 			var spawn = Obj("spawnPoint", null, new Vector3(0, 0.5f, 0)).transform;
 			var carCam = Obj("carCamPos", null, new Vector3(4, 2, -6)).transform;
 			var carTar = Obj("carTarPos", null, new Vector3(0, 0.8f, 0)).transform;

@@ -61,7 +61,7 @@ namespace Host
 			col.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.8f, 0.6f);
 			var oc = cone.AddComponent<ObstacleController>();
 			oc.liftForce = 60; oc.TerminateTimeInSec = 3;
-			oc.MatLow = oc.MatMedium = oc.MatHigh = new Material((Shader)null) { name = "cone" };
+			oc.MatLow = oc.MatMedium = oc.MatHigh = Mat("cone");
 			var card = Obj("secretCard", null, new Vector3(1.2f, 0.5f, 6));
 			card.AddComponent<SecretCardController>().cardID = 1;
 			Paint(Obj("card", card.transform, Vector3.zero)); Paint(Obj("card_glow", card.transform, Vector3.zero));
@@ -166,7 +166,7 @@ namespace Host
 		public static Renderer Paint(GameObject go)
 		{
 			var r = go.AddComponent<MeshRenderer>();
-			r.sharedMaterial = new Material((Shader)null) { name = go.name };
+			r.sharedMaterial = Mat(go.name);
 			return r;
 		}
 

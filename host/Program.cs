@@ -158,9 +158,9 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && Shown(text) && text.text.Length > 0 && text.color.a > 0) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
+				if (Shown(text)) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
 				var tex = g.GetComponent<GUITexture>();
-				if (tex != null && Shown(tex) && tex.color.a > 0) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()) + (tex.texture != null && tex.texture.name != g.name ? " " + tex.texture.name : ""));
+				if (Shown(tex)) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()) + (tex.texture != null && tex.texture.name != g.name ? " " + tex.texture.name : ""));
 				foreach (var e in Effects(g).Concat(WorldScenes.Seen(g, true))) lines.Add("  " + e);
 			}
 			foreach (var c in Engine.Objects.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled))
@@ -178,16 +178,20 @@ namespace Host
 			foreach (var g in Engine.Objects)
 			{
 				var text = g.GetComponent<GUIText>();
-				if (text != null && Shown(text) && text.text.Length > 0 && text.color.a > 0) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
-				var tex = g.GetComponent<GUITexture>();
-				if (tex != null && Shown(tex) && tex.color.a > 0) s.Add("texture " + g.name);
+				if (Shown(text)) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
+				if (Shown(g.GetComponent<GUITexture>())) s.Add("texture " + g.name);
 				s.AddRange(Effects(g).Concat(WorldScenes.Seen(g, false)));
 			}
 			return s;
 		}
 
+		/// <summary>A text with something to read, not fully clear, enabled and at least partly on the screen.</summary>
+		static bool Shown(GUIText t) { return t != null && t.text.Length > 0 && t.color.a > 0 && OnScreen(t); }
+		/// <summary>A texture not fully clear, enabled and at least partly on the screen.</summary>
+		static bool Shown(GUITexture t) { return t != null && t.color.a > 0 && OnScreen(t); }
+
 		/// <summary>Enabled and at least partly on the screen (elements moved off it are not seen).</summary>
-		static bool Shown(GUIElement e)
+		static bool OnScreen(GUIElement e)
 		{
 			var r = e.GetScreenRect();
 			return e.enabled && r.xMax > 0 && r.x < Screen.width && r.yMax > 0 && r.y < Screen.height;

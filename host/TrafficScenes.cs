@@ -88,7 +88,7 @@ namespace Host
 				MissionScenes.Paint(go);
 				go.AddComponent<Light>();
 				go.SetActive(false);
-				return new NpcLightFx.LightEffect { mesh = go, glowColor = glow, glowSharedMaterial = new Material((Shader)null) { name = "npc_glow_" + n } };
+				return new NpcLightFx.LightEffect { mesh = go, glowColor = glow, glowSharedMaterial = Mat("npc_glow_" + n) };
 			}
 			fx.Brake = L("brake_lights", 0, -2.1f, Color.red); fx.Reverse = L("reverse_lights", 0, -2.1f, Color.white);
 			fx.BlinkerLeft = L("blinker_left", -0.8f, 2.1f, Color.yellow); fx.BlinkerRight = L("blinker_right", 0.8f, 2.1f, Color.yellow);

@@ -166,8 +166,6 @@ namespace Host
 			Mesh(name, null, new Vector3(x, 0, z)).AddComponent<DeleteAtQuality>().MinQualityLevel = min;
 		}
 
-		static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
-
 		static GameObject Mesh(string name, Transform parent, Vector3 at)
 		{
 			var go = Obj(name, parent, at);

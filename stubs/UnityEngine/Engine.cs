@@ -29,8 +29,6 @@ namespace UnityEngine
 		public static float FrameTime = 0.02f;
 		public static bool QuitRequested { get; internal set; }
 		public static TextWriter Out = Console.Out;
-		/// <summary>Called after each Physics step of FixedUpdate (set by the physics part).</summary>
-		internal static Action<float> PhysicsStep = dt => Physics.Simulate(dt);
 
 		public static void RegisterScene(string name, Action build) { if (!sceneNames.Contains(name)) sceneNames.Add(name); sceneBuilders[name] = build; }
 		public static bool HasScene(string name) { return sceneBuilders.ContainsKey(name); }
@@ -225,7 +223,7 @@ namespace UnityEngine
 				fixedTime += Time.fixedDeltaTime;
 				Time.inFixed = true;
 				Broadcast("FixedUpdate");
-				PhysicsStep(Time.fixedDeltaTime);
+				Physics.Simulate(Time.fixedDeltaTime);
 				Time.inFixed = false;
 			}
 			if (Time.timeScale <= 0) fixedTime = Time.time;

@@ -151,22 +151,12 @@ namespace UnityEngine
 		static List<Collider> Active() { return Engine.Objects.SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToList(); }
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Raycast(origin, direction, out hit, distance, DefaultRaycastLayers); }
-		/// <summary>The nearest solid box along the ray, on the layers of the mask.</summary>
+		/// <summary>The nearest solid box along the ray, on the layers of the mask (of equally near ones, the last).</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
 		{
-			hit = new RaycastHit();
-			var dir = direction.normalized;
-			float best = distance;
-			bool found = false;
-			foreach (var c in Active())
-			{
-				if (c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				var b = c.bounds;
-				if (!RayBox(origin, dir, b, out float t, out Vector3 n) || t > best) continue;
-				best = t; found = true;
-				hit = new RaycastHit { point = origin + dir * t, normal = n, distance = t, collider = c };
-			}
-			return found;
+			var hits = RaycastAll(origin, direction, distance, layerMask);
+			hit = hits.Length == 0 ? new RaycastHit() : hits.Aggregate((best, h) => h.distance <= best.distance ? h : best);
+			return hits.Length > 0;
 		}
 
 		/// <summary>Every solid box along the ray, on the layers of the mask, in no particular order.</summary>
