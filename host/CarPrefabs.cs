@@ -14,6 +14,8 @@ namespace Host
 
 		public static void Register()
 		{
+			// a flare's Start darkens it before its car lights the headlights
+			Engine.ExecutionOrder[typeof(wsCarGlow)] = -1;
 			Engine.RegisterAssets("Prefabs/Cars", (path, type) => { string n = path.Substring(13); return IO.Car.Any(c => c.Name == n) ? Build(n) : null; });
 		}
 
@@ -52,8 +54,8 @@ namespace Host
 			mcc.throttleButton = Pedal(root, "throttle", 0.92f);
 			mcc.brakeButton = Pedal(root, "brake", 0.77f);
 			mcc.reverseButton = Pedal(root, "reverse", 0.62f);
-			mcc.steerArrowLeft = Pedal(root, "steerLeft", 0.08f);
-			mcc.steerArrowRight = Pedal(root, "steerRight", 0.23f);
+			mcc.steerArrowLeft = Pedal(root, "steerLeft", 0.08f, 0.23f);
+			mcc.steerArrowRight = Pedal(root, "steerRight", 0.23f, 0.08f);
 			mcc.camFar = CamButton(root, "camFar", 0.97f);
 			mcc.camTop = CamButton(root, "camTop", 0.87f);
 			mcc.camNear = CamButton(root, "camNear", 0.77f);
@@ -63,8 +65,10 @@ namespace Host
 			// behaviour: lights, flares, shadow and skid smoke
 			var cb = car.AddComponent<CarBehavior>();
 			cb.driveAssistance.useMode = CarBehavior.DriveAssistance.UseMode.ProfileA;
-			cb.driveAssistance.gearProfileA = Gears(0.5f);
-			cb.driveAssistance.gearProfileB = Gears(0.8f);
+			// Rapid's throttle opens fully towards the shift point, where its turbo is heard
+			float top = name == "Rapid" ? 1 : 0;
+			cb.driveAssistance.gearProfileA = Gears(0.5f, top);
+			cb.driveAssistance.gearProfileB = Gears(0.8f, top);
 			var fx = cb.lightFx;
 			fx.brakeLights = Lamp(car, "brake_lights", -2.1f, false);
 			fx.brakeGlow = new[] { Flare(car, "flare_brake_L", -0.6f, -2.1f), Flare(car, "flare_brake_R", 0.6f, -2.1f) };
@@ -88,6 +92,10 @@ namespace Host
 			snd.Throttle = A("throttle"); snd.Idle = A("idle"); snd.StartEngine = A("start_engine", 1, false);
 			snd.Brake = A("brake"); snd.BrakeSplitFx = A("brake_split", 0.5f, false); snd.Skid = A("skid");
 			snd.CrashFast = A("crash_fast", 1.5f, false); snd.CrashSlow = A("crash_slow", 1.5f, false); snd.Scrape = A("scrape", 0.5f, false); snd.Wind = A("wind");
+			// the engine's blend: Cargo's transmission, Strong's whine in reverse, Rapid's turbo
+			snd.EngineBlend.type = name == "Cargo" ? CarSoundController.EngineBlending.Type.Transmission : name == "Strong" ? CarSoundController.EngineBlending.Type.OnlyInReverse
+				: name == "Rapid" ? CarSoundController.EngineBlending.Type.TurboInjection : CarSoundController.EngineBlending.Type.None;
+			if (snd.EngineBlend.type != CarSoundController.EngineBlending.Type.None) { var blend = A("engine_blend"); snd.EngineBlend.source = blend.source; snd.EngineBlend.clip = blend.clip; }
 			snd.blinker = new CarSoundController.BlinkAudio { On = A("blink_on", 0.2f, false).source, Off = A("blink_off", 0.2f, false).source, Loop = A("blink_loop", 0.8f).source };
 			// the wind plays from the start, its volume rising with the speed
 			snd.allSources = car.GetComponentsInChildren<AudioSource>().Where(s => s != snd.StartEngine.source && s != snd.Wind.source).ToArray();
@@ -95,11 +103,12 @@ namespace Host
 			return root;
 		}
 
-		/// <summary>One profile a gear of the Drivetrain: its shift points and the share of the throttle it lets through.</summary>
-		static CarBehavior.DriveAssistance.GearProfile[] Gears(float throttle)
+		/// <summary>One profile a gear of the Drivetrain: its shift points and the share of the throttle it lets through,
+		/// rising to <paramref name="top"/> (if more) at the shift-up point.</summary>
+		static CarBehavior.DriveAssistance.GearProfile[] Gears(float throttle, float top)
 		{
 			return Enumerable.Range(0, 7).Select(g => new CarBehavior.DriveAssistance.GearProfile { name = "gear " + g, shiftDownRpm = 2200, shiftUpRpm = 5000,
-				accelCurve = new AnimationCurve(new Keyframe(0, throttle), new Keyframe(1, throttle)) }).ToArray();
+				accelCurve = new AnimationCurve(new Keyframe(0, throttle), new Keyframe(1, Mathf.Max(throttle, top))) }).ToArray();
 		}
 
 		static Wheel Wheel(GameObject car, string name, float x, float z)
@@ -107,7 +116,8 @@ namespace Host
 			return Obj(name, car.transform, new Vector3(x, 0, z)).AddComponent<Wheel>();
 		}
 
-		static MobileCarController.TouchButton Pedal(GameObject root, string name, float x)
+		/// <summary>A pedal or arrow; with <paramref name="mirrorX"/> the mirrored HUD puts it at 1 - mirrorX, so that the arrows keep their order.</summary>
+		static MobileCarController.TouchButton Pedal(GameObject root, string name, float x, float? mirrorX = null)
 		{
 			var go = Obj(name, root.transform);
 			go.AddComponent<GUITexture>();
@@ -115,6 +125,7 @@ namespace Host
 			b.texture.LD = b.texture.HD = Blank(name, 128, 128);
 			b.position = new HudTexButton.PositionProp { x = x, y = 0.15f, zOrder = 3 };
 			b.MirrorAblility = true;
+			if (mirrorX.HasValue) { b.MirrorExtra = true; b.mirrorPos = new HudTexButton.PositionProp { x = mirrorX.Value }; }
 			return new MobileCarController.TouchButton { texture = go.guiTexture };
 		}
 

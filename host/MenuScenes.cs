@@ -98,6 +98,8 @@ namespace Host
 
 			var c = mm.controlMenu;
 			c.Back = Button("ControlsBack", 0.5f, 0.06f, Side.Right, "Back");
+			// its fly-in ends after the options' fly-out, which fades the text material that every menu button shares
+			c.Back.shwubbleParameter.DriveSpeed = 1;
 			var sizes = c.Node = Add<SetupControlSizes>("controlSizes");
 			sizes.ButtonScaleButtons = new SetupControlSizes.EmulatedUiButton { Graphic = Tex("PedalSize", 0.75f, 0.85f, 320, 80), Message = Text("PedalSizeValue", "", 0.75f, 0.85f) };
 			sizes.ButtonScaleWheel = new SetupControlSizes.EmulatedUiButton { Graphic = Tex("WheelSize", 0.25f, 0.85f, 320, 80), Message = Text("WheelSizeValue", "", 0.25f, 0.85f) };

@@ -37,12 +37,15 @@ namespace Host
 
 		static void Mission(int theme, int groups)
 		{
+			WorldScenes.shown.Clear();
 			var logic = Obj("_logic");
 			var lc = logic.AddComponent<LevelController>();
 			lc.lsa = Options.Current.Stats;
 			lc.Missions = Enumerable.Range(0, groups).Select(i => new LevelController.Mission { Name = "Mission " + (i + 1), Group = Group(i) }).ToArray();
 			Obj("startPos");
-			Paint(Obj("arrowMarker", null, new Vector3(0, 1.25f, ParkZ)));
+			var marker = Obj("arrowMarker", null, new Vector3(0, 1.25f, ParkZ));
+			Paint(marker);
+			WorldScenes.Piece(marker, "marker");
 			Obj("_staticCamPos", null, new Vector3(12, 7, -12));
 			Obj("_staticTarPos", null, new Vector3(0, 0, 6));
 			var ground = Obj("ground", null, new Vector3(0, -0.5f, 20));
@@ -62,13 +65,17 @@ namespace Host
 			var oc = cone.AddComponent<ObstacleController>();
 			oc.liftForce = 60; oc.TerminateTimeInSec = 3;
 			oc.MatLow = oc.MatMedium = oc.MatHigh = Mat("cone");
+			WorldScenes.Piece(cone, "obstacle", n => cone.layer == 12 ? " knocked" : "");
 			var card = Obj("secretCard", null, new Vector3(1.2f, 0.5f, 6));
 			card.AddComponent<SecretCardController>().cardID = 1;
-			Paint(Obj("card", card.transform, Vector3.zero)); Paint(Obj("card_glow", card.transform, Vector3.zero));
+			var face = Obj("card", card.transform, Vector3.zero);
+			Paint(face); Paint(Obj("card_glow", card.transform, Vector3.zero));
+			WorldScenes.Piece(face, "secret");
 			var hint = Obj("hintPoint", null, new Vector3(-2, 0.05f, ParkZ - 4));
 			Paint(hint);
 			hint.AddComponent<HintPointController>().showOnID = 1;
 			hint.GetComponent<HintPointController>().destoryOnIdCleared = 1;
+			WorldScenes.Piece(hint, "hint");
 
 			// the outside HUD, the start counter and the guide
 			lc.outHUD = new LevelController.OutHUD
@@ -150,7 +157,7 @@ namespace Host
 			Paint(go);
 			var zone = go.AddComponent<ZoneID>();
 			zone.id = id; zone.connectingType = type; zone.sectionTimeType = sector;
-			if (type == ZoneID.ConnectingType.DriveThru) go.AddComponent<DriveThruZone>();
+			if (type == ZoneID.ConnectingType.DriveThru) { var d = go.AddComponent<DriveThruZone>(); WorldScenes.Piece(go, "zone", n => " drive-through " + d.state + (n ? WorldScenes.Tint(go) : "")); }
 			return zone;
 		}
 
@@ -158,7 +165,8 @@ namespace Host
 		static void Parking(Transform group, int id, float z, float yaw, ZoneID.SectionTimeType sector)
 		{
 			var t = Zone(group, id, z, yaw, ZoneID.ConnectingType.Parking, sector).transform;
-			t.gameObject.AddComponent<ParkingZoneController>();
+			var p = t.gameObject.AddComponent<ParkingZoneController>();
+			WorldScenes.Piece(t.gameObject, "zone", n => " parking " + p.state + (n ? WorldScenes.Tint(t.gameObject) : ""));
 			Obj("front", t, new Vector3(0, CarPrefabs.WheelHeight, CarPrefabs.PointZ)).transform.localRotation = Quaternion.identity;
 			Obj("rear", t, new Vector3(0, CarPrefabs.WheelHeight, -CarPrefabs.PointZ)).transform.localRotation = Quaternion.identity;
 		}

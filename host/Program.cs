@@ -161,7 +161,7 @@ namespace Host
 				if (Shown(text)) lines.Add("  text    " + g.name + " " + R(text.GetScreenRect()) + " \"" + text.text.Replace("\n", "\\n") + "\"");
 				var tex = g.GetComponent<GUITexture>();
 				if (Shown(tex)) lines.Add("  texture " + g.name + " " + R(tex.GetScreenRect()) + (tex.texture != null && tex.texture.name != g.name ? " " + tex.texture.name : ""));
-				foreach (var e in Effects(g).Concat(WorldScenes.Seen(g, true))) lines.Add("  " + e);
+				foreach (var e in Effects(g, true).Concat(WorldScenes.Seen(g, true))) lines.Add("  " + e);
 			}
 			foreach (var c in Engine.Objects.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled))
 				lines.Add(string.Format(CultureInfo.InvariantCulture, "  camera {0} at {1} facing {2} fov {3:0}", c.name, c.transform.position, c.transform.eulerAngles, c.fieldOfView));
@@ -180,7 +180,7 @@ namespace Host
 				var text = g.GetComponent<GUIText>();
 				if (Shown(text)) { var t = text.text.Replace("\n", "\\n"); s.Add("text " + g.name + ": \"" + (t.Length > 70 ? t.Substring(0, 70) + "…" : t) + "\""); }
 				if (Shown(g.GetComponent<GUITexture>())) s.Add("texture " + g.name);
-				s.AddRange(Effects(g).Concat(WorldScenes.Seen(g, false)));
+				s.AddRange(Effects(g, false).Concat(WorldScenes.Seen(g, false)));
 			}
 			return s;
 		}
@@ -197,10 +197,13 @@ namespace Host
 			return e.enabled && r.xMax > 0 && r.x < Screen.width && r.yMax > 0 && r.y < Screen.height;
 		}
 
-		/// <summary>What the player hears and sees of the world: audible sounds, lit lamps and flares, emitting particles.</summary>
-		static IEnumerable<string> Effects(GameObject g)
+		/// <summary>What the player hears and sees of the world: audible sounds (with their pitch and volume for the
+		/// full listing), lit lamps and flares, emitting particles.</summary>
+		static IEnumerable<string> Effects(GameObject g, bool numbers)
 		{
-			if (AudioListener.volume > 0 && g.GetComponents<AudioSource>().Any(a => a.enabled && a.isPlaying && !a.mute && a.volume > 0.01f)) yield return "sound " + g.name;
+			if (AudioListener.volume > 0)
+				foreach (var a in g.GetComponents<AudioSource>().Where(a => a.enabled && a.isPlaying && !a.mute && a.volume > 0.01f))
+					yield return "sound " + g.name + (numbers ? string.Format(CultureInfo.InvariantCulture, ", pitch {0:0.00}, volume {1:0.00}", a.pitch, a.volume) : "");
 			var r = g.GetComponent<Renderer>();
 			if (r != null && r.enabled && (g.GetComponent<Light>() != null || g.GetComponent<wsCarGlow>() != null)) yield return "light " + g.name;
 			var ps = g.GetComponent<ParticleSystem>();

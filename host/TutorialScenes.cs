@@ -58,7 +58,7 @@ namespace Host
 				Field("Speed", left, 0.02f, 0.98f, true), Field("Lives", left, 0.02f, 0.88f, true), Field("Zones", left, 0.02f, 0.78f, true),
 				Field("SectionTime", HudElement.PositionProp.Anchor.TopCenter, 0.5f, 0.98f, true),
 				Field("CamFar", centre, 0.94f, 0.9f, false), Field("CamTop", centre, 0.94f, 0.8f, false), Field("CamNear", centre, 0.94f, 0.7f, false) };
-			tc.myText = Text("hint", "", 0.5f, 0.15f, 22);
+			tc.myText = Text("hint", "", 0.5f, 0.15f, 0);
 			tc.FontLd = new Font("Tutorial_LD") { fontSize = 22 };
 			tc.FontHd = new Font("Tutorial_HD") { fontSize = 44 };
 			tc.tutbox = Tex("tutbox", 0.5f, 0.15f, 1200, 80);

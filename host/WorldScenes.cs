@@ -21,8 +21,9 @@ namespace Host
 		/// <summary>The car park ramp: steps of this drop, 2 m long, beyond the deck's end at z 80.</summary>
 		const float StepDrop = 0.12f;
 
-		/// <summary>What each world piece shows, by its object; with numbers (flow, intensity, alpha) for the full listing.</summary>
-		static readonly Dictionary<GameObject, Func<GameObject, bool, string>> shown = new Dictionary<GameObject, Func<GameObject, bool, string>>();
+		/// <summary>What each world piece shows, by its object; with numbers (flow, intensity, alpha) for the full listing.
+		/// A mission scene starts it anew.</summary>
+		internal static readonly Dictionary<GameObject, Func<GameObject, bool, string>> shown = new Dictionary<GameObject, Func<GameObject, bool, string>>();
 
 		public static void Register()
 		{
@@ -40,7 +41,6 @@ namespace Host
 
 		public static void Mission(int theme)
 		{
-			shown.Clear();
 			Quality("wall", -12, 10, Q.Fast, "pipes", true);
 			Quality("building", 14, 30, Q.Normal, "windows");
 			Quality("kerb", -12, 40, Q.High, "grass");
@@ -198,6 +198,20 @@ namespace Host
 				var slide = button.AddComponent<UiShwubble>();
 				slide.StartPosition = from; slide.TravelDuration = 0.8f;
 			}
+		}
+
+		/// <summary>Lists a mission piece while it is drawn: its kind, name and <paramref name="state"/>, and where it is (with the numbers).</summary>
+		public static void Piece(GameObject go, string kind, Func<bool, string> state = null)
+		{
+			shown[go] = (g, numbers) => g.renderer != null && !g.renderer.enabled ? null : kind + " " + (g.transform.parent != null ? g.transform.parent.name + "/" : "") + g.name
+				+ (state == null ? "" : state(numbers)) + (numbers ? " at " + g.transform.position : "");
+		}
+
+		/// <summary>A zone's tint colour, as its controller set it.</summary>
+		public static string Tint(GameObject g)
+		{
+			var c = g.renderer.sharedMaterial.GetColor("_TintColor");
+			return ", tint (" + F(c.r) + ", " + F(c.g) + ", " + F(c.b) + ", " + F(c.a) + ")";
 		}
 
 		static string F(float v) { return v.ToString("0.00", CultureInfo.InvariantCulture); }

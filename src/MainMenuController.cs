@@ -1269,6 +1269,7 @@ public class MainMenuController : MonoBehaviour
 				string selCar = IO.Car[arrayIndex].Name;			
 				int pCard = IO.Car[arrayIndex].requiredStars;
 				
+				carSelectionMenu.start.SwitchAltCaption(1);
 				carSelectionMenu.locked.button.text = string.Empty;
 				carSelectionMenu.rankRequired.setText(IO.Ranking.getTotalRank(), "/"+pCard, false);
 				

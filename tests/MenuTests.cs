@@ -69,14 +69,16 @@ public class MenuTests
 	public void ControlSizesChangeByTheLeftOrRightPartAndResizeThePreview()
 	{
 		var p = Start("menu");
-		p.Do("tap Options", "wait 2.5", "tap ControlSizes", "wait 1");
+		p.Do("tap Options", "wait 2.5", "tap ControlSizes", "wait 2");
 		Rect pedal = GameObject.Find("PedalSize").guiTexture.GetScreenRect(), wheel = GameObject.Find("WheelSize").guiTexture.GetScreenRect();
 		p.Do($"tapat {pedal.x + 10} {pedal.center.y}", $"tapat {pedal.x + 10} {pedal.center.y}", $"tapat {pedal.center.x} {pedal.center.y}", $"tapat {wheel.xMax - 10} {wheel.center.y}");
 		Assert.Equal(-2, PlayerPrefs.GetInt("sys_conBSize"));
 		Assert.Equal(1, PlayerPrefs.GetInt("sys_conWSize"));
 		Assert.Equal("-2 +1", Text("PedalSizeValue") + " " + Text("WheelSizeValue"));
 		Assert.Equal(179f - 2 * 9, GameObject.Find("Gas").guiTexture.pixelInset.width);
-		Assert.Contains("draw wheel at (x:40.00, y:287.00, width:393.00, height:393.00)", p.Do("screen"));
+		string screen = p.Do("screen");
+		Assert.Contains("draw wheel at (x:40.00, y:287.00, width:393.00, height:393.00)", screen);
+		Assert.Contains("text    ControlsBack", screen);
 		string back = p.Do("tap ControlsBack", "wait 2.5");
 		Assert.Contains("- texture Gas", back);
 		Assert.Contains("+ text ControlSizes", back);
@@ -123,6 +125,12 @@ public class MenuTests
 		Assert.Equal("Law 0/72 Start", Text("CarName") + " " + Text("CarStars_attachedText") + " " + Text("CarStart"));
 		Assert.Null(GameObject.Find("gui_card_hint(Clone)"));
 		Assert.Contains("+ text ThemeTitle", p.Do("tap CarStart", "wait 2"));
+		// coming from Bolt's page, opened by sixty stars, the locked Law reads Locked
+		p = Start("menu", Stars("Common", 0, 18).Concat(Stars("Common", 1, 2)).ToArray());
+		p.Do("tap Start", "wait 2", "tap PreviousCar", "wait 0.6");
+		Assert.Equal("Bolt Start", Text("CarName") + " " + Text("CarStart"));
+		p.Do("tap PreviousCar", "wait 0.6");
+		Assert.Equal("Law Locked", Text("CarName") + " " + Text("CarStart"));
 	}
 
 	[Fact]

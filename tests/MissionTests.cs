@@ -49,7 +49,9 @@ public class MissionTests
 		p.Do("hold steerLeft 1");
 		Assert.True(Yaw < -10, "arrows: " + Yaw);
 		Assert.True(GameObject.Find("throttle").guiTexture.GetScreenRect().x < 100, "mirrored pedals");
-		Assert.Contains("texture steerLeft [1088,", p.Do("screen"));
+		string screen = p.Do("screen");
+		Assert.Contains("texture steerLeft [896,", screen);
+		Assert.Contains("texture steerRight [1088,", screen);
 
 		p = Level("Carpark_Common", "_io_set_Input=1");
 		p.Do("wait 4", "tilt 0.5 0 -1", "hold throttle 2");
@@ -67,11 +69,17 @@ public class MissionTests
 	public void ZonesAreParkedInForThreeSecondsOrPassedAndTimeTheirSectorWithGuidance()
 	{
 		var p = Level("Carpark_Common", "_io_LM=2");
-		string log = p.Do("wait 4", "hold throttle 4");
+		string screen = p.Do("wait 4", "screen");
+		Assert.Contains("zone Mission_2/zone_1 drive-through Active, tint (0.82, 0.70, 0.37, 0.50) at (0.0, 0.0, 8.0)", screen);
+		Assert.Contains("marker arrowMarker at (0.0, 1.2, 8.0)", screen);
+		string log = p.Do("hold throttle 4");
+		foreach (var e in new[] { "+ zone Mission_2/zone_1 drive-through Clear", "+ zone Mission_2/zone_2 parking Active", "- hint hintPoint" }) Assert.Contains(e, log);
 		Assert.Contains("+ text Zones_attachedText: \"1/2\"", log);
 		Assert.Contains("+ text gui_timer_start_caption: \"Sector time started\"", log);
 		Assert.Contains("+ text SectorTime_attachedText: \"18\"", log);
-		Assert.Contains("+ texture Match", p.Do("hold brake 0.2"));
+		log = p.Do("hold brake 0.2");
+		Assert.Contains("+ texture Match", log);
+		Assert.Contains("+ zone Mission_2/zone_2 parking Match", log);
 		Assert.Contains("+ texture Wait", p.Do("hold brake 1.3", "wait 1"));
 		Assert.Equal(1, Logic.zonesToComplete);
 		log = p.Do("wait 3");
@@ -138,12 +146,14 @@ public class MissionTests
 	public void ACrashCostsOneLifeAndKnocksTheObstacleAwayAndGettingStuckFails()
 	{
 		// in the channel the road ends at the water (the car park goes on down its ramp)
-		var p = Level("Channel_A");
+		var p = Level("Channel_A", "_io_set_Quality=2");
 		var cone = Object.FindObjectOfType<ObstacleController>();
 		string log = p.Do("wait 4", "hold reverse 2.5");
 		Assert.Contains("+ text Lifes_attachedText: \"2\"", log);
-		Assert.Equal(12, cone.gameObject.layer);
-		log = p.Do("hold throttle 9", "wait 4");
+		Assert.Contains(" knocked", log);
+		// the light cone is shoved on ahead of the heavy car, which goes on past where it stood
+		Assert.True(Car.position.z < -6 && cone.transform.position.z < Car.position.z, "car " + Car.position + ", cone " + cone.transform.position);
+		log = p.Do("hold throttle 9", "wait 6");
 		Assert.Contains("+ text FailedHead", log);
 		Assert.Contains("+ text Reason_attachedText: \"The car got stuck\\n\"", log);
 	}
@@ -170,11 +180,38 @@ public class MissionTests
 	{
 		var p = Level("Carpark_Common", "_io_set_Input=1", "_io_LM=3", "_io_set_Quality=3");
 		string log = p.Do("wait 4", "hold reverse 2.5");
-		foreach (var e in new[] { "+ sound snd_idle", "+ sound snd_throttle", "+ light reverse_lights", "+ sound snd_crash_slow" }) Assert.Contains(e, log);
-		log = p.Do("hold throttle 3", "hold brake 0.3");
-		foreach (var e in new[] { "+ sound snd_wind", "+ light brake_lights", "+ light flare_brake_L", "+ sound snd_brake", "- light brake_lights" }) Assert.Contains(e, log);
+		foreach (var e in new[] { "+ sound snd_idle", "+ sound snd_throttle", "+ light reverse_lights", "+ sound snd_crash_slow", "+ sound snd_wind" }) Assert.Contains(e, log);
+		log = p.Do("hold brake 1.5", "hold throttle 3", "hold brake 0.3");
+		foreach (var e in new[] { "+ light brake_lights", "+ light flare_brake_L", "+ sound snd_brake", "- light brake_lights" }) Assert.Contains(e, log);
 		log = p.Do("hold throttle 4", "tilt 1 0 -1", "wait 0.5", "wait 1", "wait 2");
 		foreach (var e in new[] { "+ sound snd_skid", "+ particles smoke_RL", "+ sound snd_blink_loop" }) Assert.Contains(e, log);
+		// reversing, the camera turns round to the front, where the headlights' flares are seen
+		p = Level("Carpark_Bolt", "_io_LC=6", "_io_set_autoRev=1");
+		Assert.Contains("+ light flare_head_L", p.Do("wait 4.5", "hold reverse 0.8", "wait 1.5"));
+	}
+
+	static float Pitch(string screen, string sound)
+	{
+		return float.Parse(System.Text.RegularExpressions.Regex.Match(screen, "sound " + sound + ", pitch ([0-9.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	[Fact]
+	public void TheEngineSoundRisesWithTheRevsAndEachCarBlendsInItsOwnSound()
+	{
+		// Cargo: the transmission, with the throttle's pitch and volume rising with the revs
+		var p = Level("Carpark_Cargo", "_io_LC=2");
+		string idle = p.Do("wait 4", "screen");
+		string driving = p.Do("hold throttle 3", "screen");
+		Assert.True(Pitch(driving, "snd_throttle") > Pitch(idle, "snd_throttle") + 0.2f, driving);
+		Assert.True(Pitch(driving, "snd_engine_blend") > Pitch(idle, "snd_engine_blend"), driving);
+		// Strong: a whine in reverse only
+		p = Level("Carpark_Strong", "_io_LC=3");
+		Assert.DoesNotContain("snd_engine_blend", p.Do("wait 4", "hold throttle 2", "hold brake 2"));
+		Assert.Contains("+ sound snd_engine_blend", p.Do("hold reverse 2"));
+		// Rapid: the turbo, once the throttle opens fully at high revs
+		p = Level("Carpark_Rapid", "_io_LC=4");
+		Assert.DoesNotContain("snd_engine_blend", p.Do("wait 4", "hold throttle 3"));
+		Assert.Contains("+ sound snd_engine_blend", p.Do("hold throttle 3"));
 	}
 
 	[Fact]
@@ -183,6 +220,7 @@ public class MissionTests
 		var p = Level("Carpark_Common", "sys_sct=11");
 		string log = p.Do("wait 4", Park);
 		Assert.Contains("+ text gui_card_collected_caption: \"Secret card found\"", log);
+		Assert.Contains("- secret secretCard/card", log);
 		Assert.Equal(11, PlayerPrefs.GetInt("sys_sct"));
 		log = p.Do(Stop, "wait 4", "wait 2");
 		Assert.Contains("+ text gui_card_success_caption: \"Secret card saved\"", log);

@@ -38,14 +38,16 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void HintsFollowTheSystemLanguageAndAQuickSecondTapSkipsNoStep()
+	public void HintsFollowTheSystemLanguageAndTheScreenSizeAndAQuickSecondTapSkipsNoStep()
 	{
-		var p = new Play("_tutorial_carpark", null, "--lang", "German");
+		var p = new Play("_tutorial_carpark", null, "--lang", "German", "--screen", "1920x1080");
 		var tc = GameObject.Find("Main Camera").GetComponent<TutorialController>();
 		p.Do("tap tutbox", "wait 1", "tap tutbox");
 		Assert.Equal(tc.Entry[1].German, Hint);
+		Assert.Equal(44, GameObject.Find("hint").guiText.GetScreenRect().height);
 		new Play("_tutorial_carpark", null, "--lang", "French");
 		Assert.Equal(tc.Entry[0].Russian, Hint);
+		Assert.Equal(22, GameObject.Find("hint").guiText.GetScreenRect().height);
 	}
 
 	[Fact]

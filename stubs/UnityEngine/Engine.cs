@@ -30,6 +30,9 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static TextWriter Out = Console.Out;
 
+		/// <summary>The project's script execution order: scripts of a type with a lower number start before the others (0).</summary>
+		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
 		public static void RegisterScene(string name, Action build) { if (!sceneNames.Contains(name)) sceneNames.Add(name); sceneBuilders[name] = build; }
 		public static bool HasScene(string name) { return sceneBuilders.ContainsKey(name); }
 		public static IEnumerable<string> SceneNames { get { return sceneNames; } }
@@ -211,7 +214,7 @@ namespace UnityEngine
 		public static void Step(float dt)
 		{
 			Time.BeginFrame(dt);
-			foreach (var b in toStart.ToList())
+			foreach (var b in toStart.OrderBy(b => ExecutionOrder.TryGetValue(b.GetType(), out int order) ? order : 0).ToList())
 			{
 				if (b.destroyed || b.started || !b.isActiveAndEnabled) continue;
 				b.started = true; toStart.Remove(b);

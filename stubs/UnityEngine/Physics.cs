@@ -223,7 +223,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Pushes the moving body (or both) out along the axis of least overlap and stops it going in.</summary>
+		/// <summary>Pushes the moving bodies apart along the axis of least overlap by their masses and stops them closing in.</summary>
 		static void Separate(Collider a, Collider b, Rigidbody ra, Rigidbody rb, Bounds ba, Bounds bb)
 		{
 			bool movesA = ra != null && !ra.isKinematic, movesB = rb != null && !rb.isKinematic;
@@ -237,9 +237,11 @@ namespace UnityEngine
 			}
 			if (depth <= 0) return;
 			var n = Vector3.zero; n[axis] = sign; // pushes a away from b
-			float share = movesA && movesB ? 0.5f : 1f;
-			if (movesA) { ra.transform.position += n * depth * share; float v = Vector3.Dot(ra.velocity, n); if (v < 0) ra.velocity -= n * v; }
-			if (movesB) { rb.transform.position -= n * depth * share; float v = Vector3.Dot(rb.velocity, -n); if (v < 0) rb.velocity += n * v; }
+			// a's share of the push by the masses (the heavier body moves less); closing bodies go on together
+			float shareA = !movesA ? 0 : !movesB ? 1 : rb.mass / (ra.mass + rb.mass);
+			float va = movesA ? Vector3.Dot(ra.velocity, n) : 0, vb = movesB ? Vector3.Dot(rb.velocity, n) : 0, common = (1 - shareA) * va + shareA * vb;
+			if (movesA) { ra.transform.position += n * depth * shareA; if (va < vb) ra.velocity += n * (common - va); }
+			if (movesB) { rb.transform.position -= n * depth * (1 - shareA); if (va < vb) rb.velocity += n * (common - vb); }
 		}
 
 		static void Notify(Collider a, Collider b, string phase, Vector3 relVel)
