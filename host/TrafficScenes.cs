@@ -1,37 +1,53 @@
 // The traffic of the mission scenes, in its plainest working form: an NPC car on the left lane that a starter
-// zone across the player's way starts, with its waypoints, sounds and lights; a parked NPC; and the police
-// siren that the Law car carries.
+// zone across the player's way starts, with its sounds, lights and waypoints (each scene its own route and
+// reaction to the player's contact); a parked NPC; and the police siren that the Law car carries.
+using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using static Host.Kit;
+using Contact = NpcSimpleController.ContactCollection;
+using Order = NpcWaypoint.ArrivalOrders;
 
 namespace Host
 {
 	static class TrafficScenes
 	{
-		/// <summary>Where the NPC stands until started, and its waypoints: a forward leg, a wait blinking left, a
-		/// forward leg to a wait before reversing, a reverse leg back down the lane, where it holds.</summary>
+		/// <summary>Where the NPC stands until started, on the left lane facing ahead.</summary>
 		public static readonly Vector3 NpcStart = new Vector3(-9, CarPrefabs.WheelHeight, 6);
-		static readonly (string name, float x, float z, NpcWaypoint.ArrivalOrders order, float kmh, float rvsKmh, float wait)[] Route =
+
+		/// <summary>A waypoint: where it is, what the NPC does on arriving, the speed limits (km/h) of the leg after it
+		/// forward and in reverse, and how long a wait there lasts.</summary>
+		public struct Waypoint
 		{
-			("wp_1", -9, 14, NpcWaypoint.ArrivalOrders.WaitBlinkLeftFwd, 15, 15, 1),
-			("wp_2", -12, 24, NpcWaypoint.ArrivalOrders.WaitBeforeReverse, 15, 8, 0.5f),
-			("wp_3", -9, 14, NpcWaypoint.ArrivalOrders.FinishHold, 15, 8, 0),
+			public float x, z, kmh, rvsKmh, wait; public Order order;
+			public Waypoint(float x, float z, Order order, float kmh, float rvsKmh, float wait = 1) { this.x = x; this.z = z; this.order = order; this.kmh = kmh; this.rvsKmh = rvsKmh; this.wait = wait; }
+		}
+
+		/// <summary>Each mission scene's traffic: the NPC's reaction to the player's contact and its route from <see cref="NpcStart"/>.</summary>
+		static readonly Dictionary<string, (Contact contact, Waypoint[] route)> Routes = new Dictionary<string, (Contact, Waypoint[])>
+		{
+			// a wait blinking left, a leg to a wait before reversing, back down the lane, where it holds
+			["Carpark_Common"] = (Contact.ParkBlink, new[] { new Waypoint(-9, 14, Order.WaitBlinkLeftFwd, 15, 15), new Waypoint(-12, 24, Order.WaitBeforeReverse, 15, 8, 0.5f), new Waypoint(-9, 14, Order.FinishHold, 15, 8) }),
+			// a fast leg, a slow one to a wait blinking right, then it parks
+			["Carpark_Cargo"] = (Contact.Hold, new[] { new Waypoint(-9, 16, Order.ForwardNext, 25, 8), new Waypoint(-9, 32, Order.WaitBlinkRightFwd, 12, 8, 2), new Waypoint(-6, 44, Order.FinishPark, 12, 8) }),
+			// up the lane, back down it in reverse and round again
+			["Carpark_Strong"] = (Contact.Ignore, new[] { new Waypoint(-9, 16, Order.ForwardNext, 25, 10), new Waypoint(-9, 34, Order.ReverseNext, 25, 12), new Waypoint(-9, 10, Order.FinishForwardLoop, 15, 10) }),
+			// waits before going up and before reversing down part of the way, then reverses on to the first waypoint and round again
+			["Carpark_Rapid"] = (Contact.HoldBlink, new[] { new Waypoint(-9, 16, Order.WaitBeforeForward, 20, 12), new Waypoint(-9, 34, Order.WaitBeforeReverse, 20, 12), new Waypoint(-9, 24, Order.FinishReverseLoop, 20, 6) }),
+			// a wait blinking left, then it stays where it stops, a car without a driver
+			["Carpark_Law"] = (Contact.Park, new[] { new Waypoint(-9, 18, Order.WaitBlinkLeftFwd, 20, 8), new Waypoint(-12, 36, Order.FinishMakeStatic, 20, 8) }),
+			// a wait blinking right, a fast run up the lane, where it is removed
+			["Carpark_Bolt"] = (Contact.MakeStatic, new[] { new Waypoint(-9, 16, Order.WaitBlinkRightFwd, 30, 8, 2), new Waypoint(-9, 46, Order.FinishDestory, 30, 8) }),
+			["Channel_A"] = (Contact.Destory, new[] { new Waypoint(-9, 16, Order.WaitBlinkRightFwd, 15, 8), new Waypoint(-9, 36, Order.FinishPark, 15, 8) }),
+			["Channel_B"] = (Contact.Hold, new[] { new Waypoint(-9, 16, Order.WaitBeforeForward, 20, 8), new Waypoint(-9, 36, Order.FinishHold, 20, 8) }),
+			["Channel_C"] = (Contact.Ignore, new[] { new Waypoint(-9, 16, Order.ForwardNext, 20, 8), new Waypoint(-9, 36, Order.FinishDestory, 20, 8) }),
 		};
 
-		/// <summary>Adds the traffic to a mission scene.</summary>
+		/// <summary>Adds the mission scene's traffic: its NPC, started by a zone across the player's way, and a parked NPC.</summary>
 		public static void Add()
 		{
-			var starter = Obj("npc_starter", null, new Vector3(0, 0.5f, 4));
-			var zone = starter.AddComponent<BoxCollider>();
-			zone.size = new Vector3(6, 1, 1); zone.isTrigger = true;
-			var npc = Npc(Obj("traffic"), NpcStart, starter.AddComponent<NpcStarterZone>());
-			var group = Obj("traffic_waypoints");
-			foreach (var w in Route)
-			{
-				var wp = Add<NpcWaypoint>(w.name, group.transform, new Vector3(w.x, 0, w.z));
-				wp.Npc = npc; wp.OnArrival = w.order; wp.maxKmh = w.kmh; wp.maxReverseKmh = w.rvsKmh; wp.WaitTime = w.wait;
-			}
-			npc.WaypointGroup = group.transform;
+			var (contact, route) = Routes[Application.loadedLevelName];
+			Traffic(Starter(Obj("npc_starter", null, new Vector3(0, 0, 4)), new Vector3(6, 1, 1)), NpcStart, route, contact);
 
 			// a parked NPC on the right, skinned by the quality setting
 			var parked = Obj("parked_npc", Obj("parked_cars").transform, new Vector3(9, CarPrefabs.WheelHeight, 10));
@@ -40,6 +56,33 @@ namespace Host
 			skin.Chassies = new[] { Painted("parked_chassis", parked, 0, 0.45f, 0) };
 			skin.Wheels = new[] { Painted("parked_wheel_FL", parked, -0.8f, 0, 1.3f), Painted("parked_wheel_FR", parked, 0.8f, 0, 1.3f),
 				Painted("parked_wheel_RL", parked, -0.8f, 0, -1.3f), Painted("parked_wheel_RR", parked, 0.8f, 0, -1.3f) };
+			WorldScenes.Piece(parked, "parked", n => { var m = skin.Chassies[0].renderer.sharedMaterial; return " material " + m.name + (m.mainTexture != null ? ", texture " + m.mainTexture.name : ""); });
+		}
+
+		/// <summary>Makes <paramref name="go"/> a starter zone: a trigger box of <paramref name="size"/> standing on its position.</summary>
+		public static NpcStarterZone Starter(GameObject go, Vector3 size)
+		{
+			var zone = go.AddComponent<BoxCollider>();
+			zone.center = new Vector3(0, 0.5f, 0); zone.size = size; zone.isTrigger = true;
+			return go.AddComponent<NpcStarterZone>();
+		}
+
+		/// <summary>An NPC standing <paramref name="at"/> until <paramref name="starter"/> starts it, then driving <paramref name="route"/>,
+		/// reacting to the player's contact by <paramref name="contact"/>; listed on the screen with its speed.</summary>
+		public static NpcSimpleController Traffic(NpcStarterZone starter, Vector3 at, Waypoint[] route, Contact contact)
+		{
+			var npc = Npc(Obj("traffic"), at, starter);
+			npc.onContact = contact;
+			var group = Obj("traffic_waypoints");
+			for (int i = 0; i < route.Length; i++)
+			{
+				var w = route[i];
+				var wp = Add<NpcWaypoint>("wp_" + (i + 1), group.transform, new Vector3(w.x, 0, w.z));
+				wp.Npc = npc; wp.OnArrival = w.order; wp.maxKmh = w.kmh; wp.maxReverseKmh = w.rvsKmh; wp.WaitTime = w.wait;
+			}
+			npc.WaypointGroup = group.transform;
+			WorldScenes.Piece(npc.gameObject, "npc", n => n ? string.Format(CultureInfo.InvariantCulture, ", {0:0} km/h", npc.rigidbody != null ? npc.rigidbody.velocity.magnitude * 3.6f : 0) : "");
+			return npc;
 		}
 
 		static GameObject Painted(string name, GameObject parent, float x, float y, float z)
@@ -69,7 +112,6 @@ namespace Host
 			Obj("navi", car.transform, Vector3.zero);
 			var driver = car.AddComponent<NpcSimpleController>();
 			driver.startingTrigger = starter;
-			driver.onContact = NpcSimpleController.ContactCollection.ParkBlink;
 			driver.directives = new NpcSimpleController.Directive { maxKmh = 20, maxReverseKmh = 8 };
 
 			var sfx = Obj("Sfx", car.transform, Vector3.zero);

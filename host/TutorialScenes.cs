@@ -1,6 +1,6 @@
 // The tutorial scenes, built in their plainest working form: _tutorial_first (the notice, then the
 // choice between the tutorial and the game, with the guide link) and _tutorial_carpark (the tutorial's
-// steps with their hints, camera poses and demo HUD).
+// steps with their hints, camera poses and demo HUD, and the traffic its traffic step starts).
 using UnityEngine;
 using static Host.Kit;
 
@@ -66,7 +66,13 @@ namespace Host
 			tc.overlay.transform.position = new Vector3(0, 0, 5);
 			tc.spinTouchTex = Tex("spinTouch", 0, 0, 0, 0, enabled: false);
 			tc.spinTouchTex.transform.position = Vector3.zero;
-			tc.npcStarter = Obj("npcStarter").transform;
+			// the traffic step moves the starter zone onto the car standing there, which then drives its waypoints on its ground
+			var starter = TrafficScenes.Starter(Obj("npcStarter"), new Vector3(6, 1, 6));
+			tc.npcStarter = starter.transform;
+			TrafficScenes.Traffic(starter, new Vector3(30.5f, CarPrefabs.WheelHeight, 28), new[] {
+				new TrafficScenes.Waypoint(30.5f, 38, NpcWaypoint.ArrivalOrders.WaitBlinkLeftFwd, 15, 8), new TrafficScenes.Waypoint(28, 50, NpcWaypoint.ArrivalOrders.FinishPark, 15, 8) },
+				NpcSimpleController.ContactCollection.Hold);
+			Obj("ground", null, new Vector3(30, -0.5f, 40)).AddComponent<BoxCollider>().size = new Vector3(20, 1, 40);
 		}
 
 		/// <summary>A demo HUD element: slides in from outside the screen, with a text label for the numbers.</summary>

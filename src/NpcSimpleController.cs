@@ -137,8 +137,8 @@ public class NpcSimpleController : MonoBehaviour
 			ended = true;
 			switch (onContact)
 			{
-				case ContactCollection.Hold: 		task = TaskCollection.Hold;	break;
-				case ContactCollection.HoldBlink: 	task = TaskCollection.Hold;	break;
+				case ContactCollection.Hold: 		StopAllCoroutines(); task = TaskCollection.Hold;	break;
+				case ContactCollection.HoldBlink: 	StopAllCoroutines(); task = TaskCollection.Hold;	break;
 				case ContactCollection.Park: 		park();			break;
 				case ContactCollection.ParkBlink: 	park();			break;
 				case ContactCollection.MakeStatic: 	StartCoroutine(makeStatic());			break;

@@ -1,11 +1,15 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Contact = NpcSimpleController.ContactCollection;
 using Gear = NpcCarController.GearTask;
 using Order = NpcWaypoint.ArrivalOrders;
+using Task = NpcSimpleController.TaskCollection;
 
-/// <summary>J22: traffic in the mission scenes, as the program runs it, and the rules it rests on.</summary>
+/// <summary>J22: traffic in the mission scenes, as the program builds and runs them, and the rules it rests on.</summary>
 public class TrafficTests
 {
 	static GameObject Npc { get { return GameObject.Find("npc_car"); } }
@@ -13,29 +17,39 @@ public class TrafficTests
 	static NpcWaypoint Waypoint(int i) { return GameObject.Find("traffic_waypoints/wp_" + i).GetComponent<NpcWaypoint>(); }
 
 	/// <summary>A mission in tilt steering; the player drives into the starter zone and stops.</summary>
-	static Play Started()
+	static Play Started(string scene = "Carpark_Common")
 	{
-		var p = MissionTests.Level("Carpark_Common", "_io_set_Input=1");
+		var p = MissionTests.Level(scene, "_io_set_Input=1");
 		Assert.DoesNotContain("npc_", p.Do("wait 4"));
 		Assert.Contains("+ sound npc_start_engine", p.Do("hold throttle 1.5"));
 		Assert.Contains("+ sound npc_idle", p.Do("hold brake 1"));
 		return p;
 	}
 
-	/// <summary>Puts the player's car against the NPC's side, moving into it.</summary>
-	static void Bump()
+	/// <summary>The NPC's speed as the screen lists it.</summary>
+	static int Kmh(Play p) { return int.Parse(Regex.Match(p.Do("screen"), @"npc traffic/npc_car, (\d+) km/h").Groups[1].Value); }
+
+	/// <summary>Drives the player's car at the NPC, steering by tilt, until they touch, then brakes; returns what the program printed from the last step on.</summary>
+	static string DriveInto(Play p)
 	{
-		var car = GameObject.Find("Player/Car");
-		car.transform.rotation = Quaternion.LookRotation(-Npc.transform.right);
-		car.transform.position = Npc.transform.position + Npc.transform.right * 3;
-		car.rigidbody.velocity = -Npc.transform.right * 4;
+		var npc = Npc; var driver = Driver;
+		string log = "";
+		for (int i = 0; i < 80 && !driver.contacted; i++)
+		{
+			var car = GameObject.Find("Player/Car").transform;
+			var to = npc.transform.position - car.position;
+			float steer = Mathf.Clamp(Mathf.DeltaAngle(car.eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg) / 30, -1, 1);
+			log = p.Do(FormattableString.Invariant($"tilt {steer} 0 -1"), "hold throttle 0.2");
+		}
+		Assert.True(driver.contacted);
+		return log + p.Do("tilt 0 0 -1", "hold brake 1");
 	}
 
 	[Fact]
 	public void TheNpcStartsInItsZoneDrivesItsWaypointsReactsToTheContactAndTheLawCarsSirenCycles()
 	{
 		var p = Started();
-		Assert.Equal("npc_lo_col_b_x48", GameObject.Find("parked_wheel_RR").renderer.sharedMaterial.mainTexture.name);
+		Assert.Matches(@"npc traffic/npc_car, \d+ km/h at \(-9.0, 0.3, 6.\d\)", p.Do("screen"));
 		string log = p.Do("wait 4");
 		foreach (var e in new[] { "- sound npc_start_engine", "+ light npc_blinker_left" }) Assert.Contains(e, log);
 		log = p.Do("wait 4");
@@ -57,36 +71,44 @@ public class TrafficTests
 		foreach (var e in new[] { "- sound siren_fast", "- light siren_light_A", "+ sound siren_off" }) Assert.Contains(e, log);
 	}
 
+	/// <summary>The NPC's task, whether it is in reverse gear, and its speed as the screen lists it, every half second for 25 s.</summary>
+	static List<(Task task, bool reverse, int kmh)> Watch(Play p)
+	{
+		var seen = new List<(Task, bool, int)>();
+		for (int i = 0; i < 50; i++) { p.Do("wait 0.5"); seen.Add((Driver.task, Npc.GetComponent<Drivetrain>().gear == 0, Kmh(p))); }
+		return seen;
+	}
+
+	static IEnumerable<Task> Tasks(List<(Task task, bool reverse, int kmh)> seen) { return seen.Select(s => s.task).Where((t, i) => i == 0 || t != seen[i - 1].task); }
+
 	[Fact]
 	public void WaypointsAreTakenInOrderWithTheSpeedLimitsOfTheLastOneReachedAndLoopBack()
 	{
-		var p = Started();
-		// a reverse leg from the first waypoint back to the second, put behind it; then round again
-		Waypoint(1).OnArrival = Order.ReverseNext;
-		Waypoint(1).maxReverseKmh = 6;
-		Waypoint(2).transform.position = new Vector3(-9, 0, 6);
-		Waypoint(2).OnArrival = Order.FinishForwardLoop;
-		float top = 0;
-		for (int i = 0; i < 30; i++) { p.Do("wait 0.1"); top = Mathf.Max(top, Driver.currentKmh); }
-		Assert.InRange(top, 17, 20.5f);
-		// the switch to reverse is asked each frame in range, yet it targets the waypoint after the one reached
-		p.Do("wait 2");
-		Assert.Equal((NpcSimpleController.TaskCollection.DriveRvs, 1), (Driver.task, Driver.targetedWaypoint));
-		Assert.InRange(Driver.currentKmh, 5.5f, 7);
-		p.Do("wait 4");
-		Assert.Equal((NpcSimpleController.TaskCollection.DriveFwd, 0), (Driver.task, Driver.targetedWaypoint));
+		// Strong: on up the lane (25 km/h), back down it in reverse (12 km/h), forward round again
+		var seen = Watch(Started("Carpark_Strong"));
+		Assert.InRange(seen.Where(s => !s.reverse).Max(s => s.kmh), 24, 28);
+		Assert.InRange(seen.Where(s => s.reverse).Max(s => s.kmh), 11, 14);
+		Assert.Equal(new[] { Task.DriveFwd, Task.DriveRvs, Task.DriveFwd, Task.DriveRvs }, Tasks(seen).Take(4));
+		// Rapid: a wait before going up, one before reversing down to the last waypoint, from which it reverses slowly (6 km/h) to the first and round again
+		seen = Watch(Started("Carpark_Rapid"));
+		Assert.Equal(new[] { Task.DriveFwd, Task.Hold, Task.DriveFwd, Task.Hold, Task.DriveRvs, Task.Hold, Task.DriveFwd }, Tasks(seen).Take(7));
+		var back = seen.SkipWhile(s => s.task != Task.DriveRvs).TakeWhile(s => s.task == Task.DriveRvs).Select(s => s.kmh).ToList();
+		Assert.InRange(back.Max(), 11, 14);
+		Assert.InRange(back.Skip(back.Count - 4).Max(), 5, 7);
 	}
 
 	[Fact]
 	public void FinishingParksInNeutralMakesTheCarStaticOrRemovesItWithItsWaypoints()
 	{
-		foreach (var order in new[] { Order.FinishPark, Order.FinishMakeStatic, Order.FinishDestory })
+		// Cargo waits blinking right before it parks, Law blinking left before it is left without a driver, Bolt blinking right before it is removed
+		foreach (var (scene, order) in new[] { ("Carpark_Cargo", Order.FinishPark), ("Carpark_Law", Order.FinishMakeStatic), ("Carpark_Bolt", Order.FinishDestory) })
 		{
-			var p = Started();
-			Waypoint(3).OnArrival = order;
+			var p = Started(scene);
 			var npc = Npc;
-			Assert.Contains("+ sound npc_stop_engine", p.Do("wait 10"));
-			string log = p.Do("wait 3");
+			string log = p.Do(Enumerable.Repeat("wait 1", 12).ToArray());
+			Assert.Contains("+ sound npc_stop_engine", log);
+			Assert.Contains(scene == "Carpark_Law" ? "+ light npc_blinker_left" : "+ light npc_blinker_right", log);
+			log += p.Do("wait 3");
 			Assert.Equal(order == Order.FinishMakeStatic, log.Contains("[NpcSimpleController]: npc_car said cya..."));
 			if (order == Order.FinishPark) Assert.Equal(1, npc.GetComponent<Drivetrain>().gear);
 			if (order == Order.FinishMakeStatic) Assert.Null(npc.GetComponent<Rigidbody>());
@@ -110,20 +132,16 @@ public class TrafficTests
 	[Fact]
 	public void ThePlayersContactHoldsParksMakesStaticRemovesOrIsIgnoredAndOnlyTheBlinkReactionsFlashTheHazards()
 	{
-		foreach (var reaction in new[] { Contact.Hold, Contact.HoldBlink, Contact.Park, Contact.MakeStatic, Contact.Destory, Contact.Ignore })
+		foreach (var (scene, reaction) in new[] { ("Carpark_Cargo", Contact.Hold), ("Carpark_Rapid", Contact.HoldBlink), ("Carpark_Law", Contact.Park), ("Carpark_Bolt", Contact.MakeStatic), ("Channel_A", Contact.Destory), ("Carpark_Strong", Contact.Ignore) })
 		{
-			var p = Started();
-			var npc = Npc; var driver = Driver; var snd = npc.GetComponent<NpcCarSound>();
-			driver.onContact = reaction;
-			p.Do("wait 4.5");
-			Bump();
-			string log = p.Do("wait 1");
-			Assert.True(driver.contacted);
+			var p = Started(scene);
+			var npc = Npc; var snd = npc.GetComponent<NpcCarSound>();
+			string log = DriveInto(p);
 			Assert.Equal(reaction != Contact.Hold && reaction != Contact.HoldBlink && reaction != Contact.Ignore, log.Contains("+ sound npc_stop_engine"));
 			var at = npc.transform.position;
-			log += p.Do("wait 1.5");
-			Assert.Equal(reaction == Contact.Ignore, (npc.transform.position - at).magnitude > 1);
-			Assert.Equal(reaction == Contact.HoldBlink, log.Contains("light npc_blinker_right"));
+			log += p.Do("wait 3");
+			Assert.True(reaction == Contact.Ignore == (npc.transform.position - at).magnitude > 1, scene + " moved from " + at + " to " + npc.transform.position);
+			Assert.Equal(reaction == Contact.HoldBlink, log.Contains("light npc_blinker_left") && log.Contains("light npc_blinker_right"));
 			if (reaction == Contact.Park) Assert.Equal(NpcCarSound.EngineState.Off, snd.engineState);
 			Assert.Equal(reaction == Contact.MakeStatic, !npc.GetComponent<NpcSimpleController>() && npc);
 			Assert.Equal(reaction == Contact.Destory, !npc);
@@ -135,7 +153,8 @@ public class TrafficTests
 	{
 		foreach (var (quality, lram, tex, mat) in new[] { (0, 0, "npc_lo_col_b_x48", "NPC_low"), (3, 0, "npc_hi_col_b_x24", "NPC_high"), (3, 1, "npc_lo_col_a_x48", "NPC_low") })
 		{
-			MissionTests.Level("Carpark_Common", "_io_set_Quality=" + quality, "sysLRAM=" + lram);
+			var p = MissionTests.Level("Carpark_Common", "_io_set_Quality=" + quality, "sysLRAM=" + lram);
+			Assert.Contains("parked parked_cars/parked_npc material " + mat + ", texture " + tex, p.Do("screen"));
 			var mats = new[] { "parked_chassis", "parked_wheel_FL", "parked_wheel_RR" }.Select(n => GameObject.Find(n).renderer.sharedMaterial).Distinct().ToList();
 			Assert.Single(mats);
 			Assert.Equal((tex, mat), (mats[0].mainTexture.name, mats[0].name));

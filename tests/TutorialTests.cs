@@ -17,11 +17,14 @@ public class TutorialTests
 		Assert.Equal("0", GameObject.Find("Speed_attachedText").guiText.text);
 		for (int i = 1; i < 7; i++)
 		{
-			p.Do("tap tutbox", "wait 2");
+			string log = p.Do("tap tutbox", "wait 2");
 			Assert.Equal(tc.Entry[i].English, Hint);
 			Assert.True(Vector3.Distance(tc.transform.position, tc.Entry[i].CamPos.position) < 0.5f, "camera pose of step " + i);
 			if (i == 5) Assert.Equal("10", GameObject.Find("SectionTime_attachedText").guiText.text);
+			if (i == 6) foreach (var e in new[] { "+ sound npc_start_engine", "+ light npc_headlights" }) Assert.Contains(e, log);
 		}
+		// the traffic drives to its first waypoint and waits there blinking
+		Assert.Contains("+ light npc_blinker_left", p.Do("wait 3"));
 		Assert.DoesNotContain("[scene]", p.Do("tap tutbox", "wait 3.9"));
 		Assert.False(GameObject.Find("hint").guiText.enabled);
 		Assert.Contains("[scene] loader_aml", p.Do("wait 0.2"));
