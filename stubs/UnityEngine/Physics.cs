@@ -208,7 +208,7 @@ namespace UnityEngine
 					now.Add((a, b));
 					velocities[(a, b)] = (ra == null ? Vector3.zero : ra.velocity) - (rb == null ? Vector3.zero : rb.velocity);
 					if ((rb == null ? 0 : rb.velocity.sqrMagnitude) > (ra == null ? 0 : ra.velocity.sqrMagnitude)) hitterFirst.Add((a, b));
-					if (!a.isTrigger && !b.isTrigger) Separate(a, b, ra, rb, ba, bb);
+					if (!a.isTrigger && !b.isTrigger) Separate(a, b, ra, rb, ba, bb, dt);
 				}
 			// the faster body of a pair (the one that hit) hears of the contact first
 			foreach (var p in now) if (hitterFirst.Contains(p)) Notify(p.Item2, p.Item1, touching.Contains(p) ? "Stay" : "Enter", -velocities[p]); else Notify(p.Item1, p.Item2, touching.Contains(p) ? "Stay" : "Enter", velocities[p]);
@@ -223,8 +223,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Pushes the moving bodies apart along the axis of least overlap by their masses and stops them closing in.</summary>
-		static void Separate(Collider a, Collider b, Rigidbody ra, Rigidbody rb, Bounds ba, Bounds bb)
+		/// <summary>Pushes the moving bodies apart along the axis of least overlap by their masses and stops them closing in;
+		/// one resting on a body that does not move slides to a stop.</summary>
+		static void Separate(Collider a, Collider b, Rigidbody ra, Rigidbody rb, Bounds ba, Bounds bb, float dt)
 		{
 			bool movesA = ra != null && !ra.isKinematic, movesB = rb != null && !rb.isKinematic;
 			if (!movesA && !movesB) return;
@@ -242,6 +243,13 @@ namespace UnityEngine
 			float va = movesA ? Vector3.Dot(ra.velocity, n) : 0, vb = movesB ? Vector3.Dot(rb.velocity, n) : 0, common = (1 - shareA) * va + shareA * vb;
 			if (movesA) { ra.transform.position += n * depth * shareA; if (va < vb) ra.velocity += n * (common - va); }
 			if (movesB) { rb.transform.position -= n * depth * (1 - shareA); if (va < vb) rb.velocity += n * (common - vb); }
+			// a body sliding on one that does not move is slowed by friction (half its weight)
+			if (axis == 1 && movesA != movesB)
+			{
+				var r = movesA ? ra : rb;
+				var slide = new Vector3(r.velocity.x, 0, r.velocity.z);
+				r.velocity -= slide * Mathf.Min(1, 0.5f * gravity.magnitude * dt / Mathf.Max(slide.magnitude, 1e-6f));
+			}
 		}
 
 		static void Notify(Collider a, Collider b, string phase, Vector3 relVel)
