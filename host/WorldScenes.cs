@@ -203,7 +203,7 @@ namespace Host
 		/// <summary>Lists a mission piece while it is drawn: its kind, name and <paramref name="state"/>, and where it is (with the numbers).</summary>
 		public static void Piece(GameObject go, string kind, Func<bool, string> state = null)
 		{
-			shown[go] = (g, numbers) => g.renderer != null && !g.renderer.enabled ? null : kind + " " + (g.transform.parent != null ? g.transform.parent.name + "/" : "") + g.name
+			shown[go] = (g, numbers) => g.renderer != null && !g.renderer.enabled ? null : kind + " " + Named(g)
 				+ (state == null ? "" : state(numbers)) + (numbers ? " at " + g.transform.position : "");
 		}
 
@@ -214,14 +214,16 @@ namespace Host
 			return ", tint (" + F(c.r) + ", " + F(c.g) + ", " + F(c.b) + ", " + F(c.a) + ")";
 		}
 
+		/// <summary>A listed piece's name, after its parent's.</summary>
+		static string Named(GameObject g) { var t = g.transform.parent; return (t != null ? t.name + "/" : "") + g.name; }
+
 		static string F(float v) { return v.ToString("0.00", CultureInfo.InvariantCulture); }
 
 		static string Describe(GameObject g, bool numbers)
 		{
 			var r = g.GetComponent<Renderer>();
 			if (r != null && !r.enabled) return null;
-			var t = g.transform.parent;
-			string s = (g.GetComponent<Light>() != null ? "lamp " : g.GetComponent<wsSceneGlow>() != null ? "glow " : "mesh ") + (t != null ? t.name + "/" : "") + g.name;
+			string s = (g.GetComponent<Light>() != null ? "lamp " : g.GetComponent<wsSceneGlow>() != null ? "glow " : "mesh ") + Named(g);
 			var m = r == null ? null : r.sharedMaterial;
 			if (m != null && m.name != g.name && m.name != g.name + " (Instance)") s += " material " + m.name;
 			if (r != null && r.lightmapIndex >= 0 && r.lightmapIndex < LightmapSettings.lightmaps.Length) s += " lightmap " + LightmapSettings.lightmaps[r.lightmapIndex].lightmapFar?.name;
