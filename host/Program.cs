@@ -74,8 +74,8 @@ namespace Host
 		/// <summary>Runs one typed command; returns false for an unknown one.</summary>
 		public bool Do(string line)
 		{
-			var a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			if (a.Length == 0 || a[0].StartsWith("#")) return true;
+			var a = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (a.Length == 0) return true;
 			switch (a[0])
 			{
 				case "wait": Engine.Run(F(a, 1, 1f)); break;

@@ -292,7 +292,7 @@ public class NpcSimpleController : MonoBehaviour
 					if (!waiting)
 					{
 						StartCoroutine(wpWait(true));
-						StartCoroutine(blinkOverride(true));
+						lcontrol.StartCoroutine(blinkOverride(true));
 					}
 					break;
 				}
@@ -302,7 +302,7 @@ public class NpcSimpleController : MonoBehaviour
 					if (!waiting)
 					{
 						StartCoroutine(wpWait(true));
-						StartCoroutine(blinkOverride(false));
+						lcontrol.StartCoroutine(blinkOverride(false));
 					}
 					break;
 				}

@@ -161,8 +161,11 @@ public class ParkingZoneController : MonoBehaviour
 				}
 			} else
 			{
-				// These run in order, so a zone that is the next one still ends Inactive in the
-				// same frame; Next never sticks.
+				if (levelControl.currentZoneID != id && state != States.Inactive)
+				{
+					state = States.Inactive;
+					renderer.material.SetColor("_TintColor", inactiveColor);
+				}
 				if (levelControl.currentZoneID + 1 == id && state != States.Next)
 				{
 					state = States.Next;
@@ -172,11 +175,6 @@ public class ParkingZoneController : MonoBehaviour
 				{
 					state = States.Active;
 					renderer.material.SetColor("_TintColor", activeColor);
-				}
-				if (levelControl.currentZoneID != id && state != States.Inactive)
-				{
-					state = States.Inactive;
-					renderer.material.SetColor("_TintColor", inactiveColor);
 				}
 			}
 			

@@ -71,6 +71,7 @@ public class MissionTests
 		var p = Level("Carpark_Common", "_io_LM=2");
 		string screen = p.Do("wait 4", "screen");
 		Assert.Contains("zone Mission_2/zone_1 drive-through Active, tint (0.82, 0.70, 0.37, 0.50) at (0.0, 0.0, 8.0)", screen);
+		Assert.Contains("zone Mission_2/zone_2 parking Next, tint (0.63, 0.59, 0.47, 0.00)", screen);
 		Assert.Contains("marker arrowMarker at (0.0, 1.2, 8.0)", screen);
 		string log = p.Do("hold throttle 4");
 		foreach (var e in new[] { "+ zone Mission_2/zone_1 drive-through Clear", "+ zone Mission_2/zone_2 parking Active", "- hint hintPoint" }) Assert.Contains(e, log);

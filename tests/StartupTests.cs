@@ -41,7 +41,7 @@ public class StartupTests
 		var p = new Play("loader_policy");
 		p.Do("wait 3");
 		string first = GameObject.Find("txField").guiText.text;
-		p.Do("drag base 0 300");
+		p.Do("drag base 0 300 # scrolls the policy text, as the README pastes it");
 		Assert.NotEqual(first, GameObject.Find("txField").guiText.text);
 		Assert.Contains("[open url] http://www.studio-site.example/mobile/en/privacy/", p.Do("tap Info"));
 		Assert.Contains("[scene] loader_aml", p.Do("tap Agree"));

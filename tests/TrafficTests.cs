@@ -149,6 +149,20 @@ public class TrafficTests
 	}
 
 	[Fact]
+	public void AHoldDuringABlinkingWaitKeepsTheCarStillAndItsBlinkerEndsAsWithoutTheContact()
+	{
+		var p = Started("Carpark_Cargo");
+		p.Do("wait 1");
+		DriveInto(p);
+		Assert.Equal((Task.Hold, true), (Driver.task, Npc.GetComponent<NpcLightFx>().overrideBlinkRight));
+		var at = Npc.transform.position;
+		string log = p.Do("wait 6");
+		Assert.Equal((Task.Hold, false), (Driver.task, Npc.GetComponent<NpcLightFx>().overrideBlinkRight));
+		Assert.True((Npc.transform.position - at).magnitude < 0.5f, "moved to " + Npc.transform.position);
+		Assert.DoesNotContain("light npc_blinker_right", p.Do("wait 1", "screen"));
+	}
+
+	[Fact]
 	public void TheParkedNpcsSkinFollowsTheQualityAndLowMemoryTakesTheLowSetA()
 	{
 		foreach (var (quality, lram, tex, mat) in new[] { (0, 0, "npc_lo_col_b_x48", "NPC_low"), (3, 0, "npc_hi_col_b_x24", "NPC_high"), (3, 1, "npc_lo_col_a_x48", "NPC_low") })
