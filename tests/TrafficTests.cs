@@ -156,7 +156,7 @@ public class TrafficTests
 		DriveInto(p);
 		Assert.Equal((Task.Hold, true), (Driver.task, Npc.GetComponent<NpcLightFx>().overrideBlinkRight));
 		var at = Npc.transform.position;
-		string log = p.Do("wait 6");
+		p.Do("wait 6");
 		Assert.Equal((Task.Hold, false), (Driver.task, Npc.GetComponent<NpcLightFx>().overrideBlinkRight));
 		Assert.True((Npc.transform.position - at).magnitude < 0.5f, "moved to " + Npc.transform.position);
 		Assert.DoesNotContain("light npc_blinker_right", p.Do("wait 1", "screen"));
