@@ -126,9 +126,10 @@ namespace Host
 			s.start = Button("CarStart", 0.5f, 0.12f, Side.Bottom, "Start", "Locked");
 			s.locked = Button("CarLocked", 0.5f, 0.22f, Side.Bottom, " stars unlock this car", " total stars unlock this car");
 			s.back = Button("CarsBack", 0.1f, 0.06f, Side.Left, "Back");
-			// The lock captions are read in English, Russian or else German, with no fall-back.
+			// The lock captions are read in English, Russian, French or else German, with no fall-back.
 			s.locked.caption.alts[0].German = " Sterne schalten dieses Auto frei"; s.locked.caption.alts[0].Russian = " звёзд открывают эту машину";
 			s.locked.caption.alts[1].German = " Sterne insgesamt schalten dieses Auto frei"; s.locked.caption.alts[1].Russian = " звёзд всего открывают эту машину";
+			s.locked.caption.alts[0].French = " étoiles débloquent cette voiture"; s.locked.caption.alts[1].French = " étoiles au total débloquent cette voiture";
 			s.rankBase = Hud("CarStars", 0.5f, 0.3f, 40, 40, text: true);
 			s.rankRequired = Hud("TotalStars", 0.4f, 0.3f, 40, 40, text: true);
 

@@ -139,6 +139,10 @@ public class ComplexButton : MonoBehaviour
 
         if (visible)
         {
+            // A fade still running from an earlier hide is stopped, and the medal tint it dimmed
+            // goes back to Color.gray.
+            StopAllCoroutines();
+            rBronze.color = rSilver.color = rGold.color = rDifficulty.color = rPerfect.color = Color.gray;
 
             num.text = numCaption.ToString();
             rGold.enabled = rSilver.enabled = rBronze.enabled = num.enabled = true;
@@ -265,8 +269,8 @@ public class ComplexButton : MonoBehaviour
         }
         else
         {
-            // Each call with visible false starts a new fade, and a fade already running is not
-            // stopped.
+            // Each call with visible false starts a new fade; a fade already running is not
+            // stopped, only a call with visible true stops it.
             StartCoroutine(fadeOut());
         }
 

@@ -34,6 +34,7 @@ public class HudElement : MonoBehaviour
 	[HideInInspector]
 	public bool isVisible;
 	private bool stopBlend;
+	private Coroutine flying;
 
 	private bool isHD;
 	private bool rumble;
@@ -49,17 +50,19 @@ public class HudElement : MonoBehaviour
 
 
 
-		// With no textures assigned, the art is loaded by name from Resources/Interface.
+		// With no textures assigned, the art is loaded by name from Resources/Interface
+		// (RecalculateFormHD loads the HD art by name, as it shrinks it for LD below).
 		if (texture.LD == null && texture.HD == null)
 		{
 
-			myTex.texture = (Texture2D)Resources.Load("Interface/" + (isHD ? texture.HdName : texture.LdName));
+			myTex.texture = (Texture2D)Resources.Load("Interface/" + (isHD || texture.mode == TextureProp.Modes.RecalculateFormHD ? texture.HdName : texture.LdName));
 
 		}
 		else if (texture.mode != TextureProp.Modes.RecalculateFormHD)
 		{
 
 			myTex.texture = isHD ? texture.HD : texture.LD;
+			if (myTex.texture == null) myTex.texture = isHD ? texture.LD : texture.HD;
 
 		}
 		else {
@@ -229,7 +232,7 @@ public class HudElement : MonoBehaviour
 
 	public void blendInstant(bool blendIn)
 	{
-		// Setting stopBlend tells a running fly loop to stop at its outer check.
+		// Setting stopBlend tells a running fly loop to stop.
 		stopBlend = true;
 		isVisible = blendIn;
 		if (myTex)
@@ -242,7 +245,10 @@ public class HudElement : MonoBehaviour
 	{
 		stopBlend = true;
 		isVisible = blendIn;
-		StartCoroutine(fly(blendIn ? inside : outside,!blendIn));
+		// A slide still running is stopped here, since the new one clears stopBlend at once.
+		if (flying != null) StopCoroutine(flying);
+		lerp = 0f;
+		flying = StartCoroutine(fly(blendIn ? inside : outside,!blendIn));
 	}
 
 	IEnumerator fly(Vector3 To, bool wait)
@@ -275,7 +281,7 @@ public class HudElement : MonoBehaviour
 			}
 
 
-			while (lerp < 1f)
+			while (!stopBlend && lerp < 1f)
 			{
 				lerp += Time.deltaTime * position.speed;
 				myTex.transform.position = Vector3.Lerp(From, To, lerp);

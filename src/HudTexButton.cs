@@ -45,7 +45,7 @@ public class HudTexButton : MonoBehaviour
 		myTex = guiTexture;
 
 		// With neither texture assigned, art is loaded from Resources under "Interface/" by name;
-		// if only one is assigned, the other mode gets null.
+		// if only one is assigned, both modes use it.
 		if (texture.LD == null && texture.HD == null)
 		{
 			// force default mode with resource texture
@@ -55,6 +55,7 @@ public class HudTexButton : MonoBehaviour
 		{
 
 			myTex.texture = isHD? texture.HD : texture.LD;
+			if (myTex.texture == null) myTex.texture = isHD? texture.LD : texture.HD;
 		}
 
 		if (texture.mode == TextureProp.Modes.UseCustomSizes)

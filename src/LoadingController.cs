@@ -93,8 +93,9 @@ public class LoadingController : MonoBehaviour
 		// Saves the localized caption so Update can append the percentage each frame without
 		// stacking.
 		defaultText = dynamicText.text;
-		// Centred horizontally, a quarter of the screen height from the bottom.
-		dynamicText.pixelOffset = new Vector2(Screen.width*.5f, Screen.height*.25f);
+		// Centred horizontally, a quarter of the screen height from the bottom, moved by the
+		// font's offset for the size mode.
+		dynamicText.pixelOffset = new Vector2(Screen.width*.5f, Screen.height*.25f + topOffset);
 		
 	    //Apply backlink and mute sound
 	    useBackLink= PlayerPrefs.GetInt("GsSBL");

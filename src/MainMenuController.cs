@@ -765,8 +765,8 @@ public class MainMenuController : MonoBehaviour
 	
 	/// <summary>
 	/// When showing, this waits MenuOutTime plus 0.5 s so the outgoing menu can clear first. Hiding
-	/// starts at once. active is only set after the last button starts, so input stays off during
-	/// the staggered sequence.
+	/// starts at once and turns input off first; when showing, active is only set after the last
+	/// button starts, so input stays off during the staggered sequence.
 	/// </summary>
 	IEnumerator VisMainMenu(bool visible)
 	{
@@ -777,6 +777,8 @@ public class MainMenuController : MonoBehaviour
 			StartCoroutine(MusicVolumeFade(0.09f));
 			// The extra 0.5 s matches the spawn cooldown.
 			yield return new WaitForSeconds(MenuOutTime+0.5f); 
+		}else{
+			mainMenu.active = visible;
 		}
 		
 		mainMenu.Fakkebuk.GetComponent<HudElement>().blend(visible);
@@ -1191,11 +1193,11 @@ public class MainMenuController : MonoBehaviour
 			{
 			case "English": genInfo = themeMenu.lockText.caption.alts[0].English;
 				break;
-			case "German": genInfo = themeMenu.lockText.caption.alts[0].German.Length>0 ? themeMenu.lockText.caption.alts[0].German : themeMenu.lockText.caption.alts[1].English;
+			case "German": genInfo = themeMenu.lockText.caption.alts[0].German.Length>0 ? themeMenu.lockText.caption.alts[0].German : themeMenu.lockText.caption.alts[0].English;
 				break;
-			case "French": genInfo = themeMenu.lockText.caption.alts[0].French.Length>0 ? themeMenu.lockText.caption.alts[0].French : themeMenu.lockText.caption.alts[1].English;
+			case "French": genInfo = themeMenu.lockText.caption.alts[0].French.Length>0 ? themeMenu.lockText.caption.alts[0].French : themeMenu.lockText.caption.alts[0].English;
 				break;
-			case "Russian": genInfo = themeMenu.lockText.caption.alts[0].Russian.Length>0 ? themeMenu.lockText.caption.alts[0].Russian : themeMenu.lockText.caption.alts[1].English;
+			case "Russian": genInfo = themeMenu.lockText.caption.alts[0].Russian.Length>0 ? themeMenu.lockText.caption.alts[0].Russian : themeMenu.lockText.caption.alts[0].English;
 				break;
 			default: genInfo = themeMenu.lockText.caption.alts[0].English;
 				break;
@@ -1260,6 +1262,7 @@ public class MainMenuController : MonoBehaviour
 			carSelectionMenu.locked.button.text = IO.Ranking.getOverallRank(selCar).ToString() + "/" + IO.Car[arrayIndex].requiredStars.ToString() + " '" + selCar + "'" +
 			((IO.Settings.SysLang == "English") ? carSelectionMenu.locked.caption.alts[0].English :
 			 (IO.Settings.SysLang == "Russian") ? carSelectionMenu.locked.caption.alts[0].Russian :
+			 (IO.Settings.SysLang == "French") ? carSelectionMenu.locked.caption.alts[0].French :
 			 carSelectionMenu.locked.caption.alts[0].German);
 			
 			Instantiate(Resources.Load("Prefabs/Gui/gui_car_lock"), Vector3.zero, Quaternion.identity);
@@ -1282,6 +1285,7 @@ public class MainMenuController : MonoBehaviour
 				
 				// waitForTextField resets invoke to false as soon as it starts.
 				invoke = true;
+				StartCoroutine(waitForTextField());
 			}else{
 				carSelectionMenu.start.SwitchAltCaption(1);
 				carSelectionMenu.rankBase.blend(false);
@@ -1289,11 +1293,11 @@ public class MainMenuController : MonoBehaviour
 				carSelectionMenu.locked.button.text = IO.Ranking.getTotalRank().ToString() + "/" + IO.Car[arrayIndex].requiredStars.ToString() +
 				((IO.Settings.SysLang == "English") ? carSelectionMenu.locked.caption.alts[1].English :
 				 (IO.Settings.SysLang == "Russian") ? carSelectionMenu.locked.caption.alts[1].Russian :
+				 (IO.Settings.SysLang == "French") ? carSelectionMenu.locked.caption.alts[1].French :
 				 carSelectionMenu.locked.caption.alts[1].German);
 				
 				Instantiate(Resources.Load("Prefabs/Gui/gui_car_lock"), Vector3.zero, Quaternion.identity);
 			}
-			StartCoroutine(waitForTextField());
 		}
 	}
 

@@ -115,35 +115,35 @@ public class MenuTextButton : MonoBehaviour
 				case "ld":
 					tempFont = (Font)Resources.Load ("Fonts/" + FontName + "_LD");
 					button.font = tempFont;
-					button.material = tempFont.material;
+					if (tempFont != null) button.material = tempFont.material;
 				break;
 				case "md":
 					tempFont = (Font)Resources.Load ("Fonts/" + FontName + "_MD");
 					button.font = tempFont;
-					button.material = tempFont.material;
+					if (tempFont != null) button.material = tempFont.material;
 				break;
 				case "hd":
 					tempFont = (Font)Resources.Load ("Fonts/" + FontName + "_HD");
 					button.font = tempFont;
-					button.material = tempFont.material;
+					if (tempFont != null) button.material = tempFont.material;
 				break;
 				default:
 					tempFont = (Font)Resources.Load ("Fonts/" + FontName + "_LD");
 					button.font = tempFont;
-					button.material = tempFont.material;
+					if (tempFont != null) button.material = tempFont.material;
 				break;
 			}
+			if (button.font == null)
+				Debug.LogError ("[MenuTextButton]: '" + this.name + "' failed to load the font. Make sure that a font named '" + FontName + "' is present in 'Resources/Fonts'.");
 		}
 		else if (FontName.Length == 0 && !loadExplicit)
 			Debug.LogError ("[MenuTextButton]: '" + this.name + "' is missing the 'FontName'.");
-		else if (button.font == null && !loadExplicit)
-			Debug.LogError ("[MenuTextButton]: '" + this.name + "' failed to load the font. Make sure that a font named '" + FontName + "' is present in 'Resources/Fonts'.");
 		else
 		{
 			// With loadExplicit the font name is used as given, without a resolution suffix.
 			tempFont = (Font)Resources.Load ("Fonts/" + FontName);
 			button.font = tempFont;
-			button.material = tempFont.material;
+			if (tempFont != null) button.material = tempFont.material;
 		}
 
 		// Colour is set on the material, so it must come after the font and material are assigned.

@@ -141,8 +141,8 @@ public class PolicyController : MonoBehaviour
 
 		if (from != curFrom) // only if value has changed, don't refresh every frame
 		{
-			// msgCurrent treats both ends as inclusive, so this passes 15 lines when available.
-			curText = msgCurrent (from, Mathf.Min (from + 14, len));
+			// msgCurrent treats both ends as inclusive, so this passes the 14 lines of the window.
+			curText = msgCurrent (from, Mathf.Min (from + 13, len));
 			curFrom = from;
 		}
 		txField.text = curText;
@@ -374,7 +374,7 @@ public class PolicyController : MonoBehaviour
 
 	private string formatFloatingText (string text, int maxLineLength)
 	{
-		string res = string.Empty;
+		string res = text;
 
 		if (text.Length > maxLineLength)
 		{
@@ -384,7 +384,7 @@ public class PolicyController : MonoBehaviour
 			{
 				if (i / (82 * times) == 1) // 82 -> insert line break after, return times++ -> condition fail
 				{
-					res.Insert (i, "\n");
+					res = res.Insert (i, "\n");
 					++times;
 				}
 			}

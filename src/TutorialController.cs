@@ -113,7 +113,8 @@ public class TutorialController : MonoBehaviour
         index = Entry.Length - 1;
         myText.enabled = tutbox.enabled =false;
         StartCoroutine(callFieldStats(false));
-        StartCoroutine(callFieldStats(false));
+        callFieldCam(false);
+        callFieldSection(false);
 
         StartCoroutine(dialogOverlay(true, 3f, overlay));
         // Waits one second past the three-second fade so the screen is fully covered before the
@@ -213,7 +214,7 @@ public class TutorialController : MonoBehaviour
         while (duration > 0.01f)
         {
             duration = durationTotal - (Time.timeSinceLevelLoad - timeOffset);
-            c.a = enable ? Mathf.Lerp(.8f, 0, duration / durationTotal) : Mathf.Lerp(0, 1f, duration / durationTotal);
+            c.a = enable ? Mathf.Lerp(.8f, 0, duration / durationTotal) : Mathf.Lerp(0, .8f, duration / durationTotal);
             element.color = c;
             yield return new WaitForEndOfFrame();
         }

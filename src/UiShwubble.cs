@@ -146,5 +146,7 @@ public class UiShwubble : MonoBehaviour {
 
 		FinalPos = toFinalPos;
 		isShwubbling = false;
+
+		if (DestroyOnTarget && toFinalPos) Destroy(gameObject);
 	}
 }

@@ -34,6 +34,11 @@ public class MenuTests
 		Assert.Contains("[quit]", p.Do("tap Exit"));
 		Assert.True(p.Session.Over);
 		Assert.Contains("[quit]", Start("menu").Do("key Escape"));
+		// while the main menu flies out after Start, neither Escape nor Options is taken
+		p = Start("menu");
+		Assert.DoesNotContain("[quit]", p.Do("tap Start", "step 3", "key Escape"));
+		Assert.DoesNotContain("MusicSwitch", p.Do("tap Options", "wait 3"));
+		Assert.Contains("+ text CarName", p.Out.ToString());
 	}
 
 	[Fact]

@@ -141,6 +141,11 @@ public class MissionTests
 		Assert.NotEqual(z, Car.position.z);
 		Assert.Contains("[scene] Carpark_Common", p.Do("key P", "tap Restart"));
 		Assert.Contains("[scene] loader_mm", p.Do("wait 4", "key P", "tap Exit"));
+		// paused again while the camera buttons slide back in: they stay out under the dialog
+		p = Level("Carpark_Common");
+		p.Do("wait 4", "key Escape", "tap Continue", "step 20", "key Escape", "wait 1");
+		Assert.DoesNotContain("texture camFar", p.Do("screen"));
+		Assert.Contains("texture camFar [1171,650", p.Do("tap Continue", "wait 1", "screen"));
 	}
 
 	[Fact]

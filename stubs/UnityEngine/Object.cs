@@ -198,6 +198,7 @@ namespace UnityEngine
 			return co;
 		}
 		public void StopAllCoroutines() { foreach (var co in routines) co.done = true; routines.Clear(); }
+		public void StopCoroutine(Coroutine routine) { routine.done = true; routines.Remove(routine); }
 	}
 
 	public class Transform : Component, IEnumerable
