@@ -71,9 +71,8 @@ public class CarparkWorldLod : MonoBehaviour
 		if(actorConnected) {
 			aHeight = actor.transform.position.y;
 
-			// At or below 0 the first test fails; heights of exactly -0.3, -4.5, or -8 and below
-			// change nothing and keep the last state.
-			if (aHeight > 0f && aHeight > -.3f) {
+			// Heights of exactly -0.3, -4.5, or -8 and below change nothing and keep the last state.
+			if (aHeight > -.3f) {
 				if(!Upper.activeSelf || !TunnelUpper.activeSelf) {
 					setActiveRecursiv(Upper, true);
 					setActiveRecursiv(TunnelUpper, true);

@@ -108,12 +108,13 @@ public class wsSceneGlow : MonoBehaviour {
 	
 	private void fadeIntensity () {
 		bool thresholdCheck;
-		if (!autoActiveState) {thresholdCheck = (Mathf.Round(Intensity.current*100)/100 != Mathf.Round(Intensity.wanted*100)/100);}
+		// The target is overrideAd in either state: Disabling sets it for both types, wanted only for Instant.
+		if (!autoActiveState) {thresholdCheck = (Mathf.Round(Intensity.current*100)/100 != Mathf.Round(Intensity.overrideAd*100)/100);}
 		else {thresholdCheck = (Mathf.Round(Intensity.current*100)/100 != Mathf.Round(Intensity.overrideAd*100)/100);}
 		
 		
 		if (thresholdCheck) {
-			if (!autoActiveState) {Intensity.current = Mathf.Lerp(Intensity.current, Intensity.wanted, Time.deltaTime*Intensity.changeSpeed);}
+			if (!autoActiveState) {Intensity.current = Mathf.Lerp(Intensity.current, Intensity.overrideAd, Time.deltaTime*Intensity.changeSpeed);}
 			else {Intensity.current = Mathf.Lerp(Intensity.current, Intensity.overrideAd, Time.deltaTime*Intensity.changeSpeed);}
 			if (Intensity.current < 0.005f) {Intensity.current = 0;}
 			if (Intensity.current > 0.995f) {Intensity.current = 1.0f;}

@@ -19,13 +19,22 @@ public class WorldTests
 			Assert.Contains(seen, screen);
 		Assert.DoesNotContain("lamp_off", screen);
 		Assert.Contains("+ lamp lamp_random/light blinking", p.Do("wait 3"));
-		Assert.Contains("+ sun Bridge", p.Do("hold throttle 5.5", "hold brake 2", "wait 2"));
+		// a glow that fades out when its view is blocked or out of range
+		var glow = GameObject.Find("lamp_steady/glow").GetComponent<wsSceneGlow>();
+		glow.DisableType = wsSceneGlow.DisableTypeCollection.Fade;
+		glow.Intensity.changeType = wsSceneGlow.IntensityParam.Type.Fade;
+		string bridge = p.Do("hold throttle 5.5", "hold brake 2", "wait 2");
+		Assert.Contains("+ sun Bridge", bridge);
+		Assert.Contains("- glow lamp_steady/glow", bridge);
 		Assert.Contains("sun Bridge, intensity 1.25", p.Do("screen"));
 		Assert.Contains("+ sun Tunnel", p.Do("hold throttle 4", "hold brake 2", "wait 3"));
 		Assert.Contains("sun Tunnel, intensity 0.63", p.Do("screen"));
 
 		p = new Play("Carpark_Common", menu.Data);
 		Assert.Contains("+ mesh Upper/deck lightmap CPLM/LightmapFar-0", p.Do("wait 4"));
+		// backing up the ramp out of the tunnel band, still below the deck's level
+		Assert.Contains("+ mesh TunnelLower/ramp", p.Do("hold throttle 8", "hold brake 2", "hold throttle 2", "hold brake 1"));
+		Assert.Contains("- mesh TunnelLower/ramp", p.Do("hold reverse 1.5"));
 		string down = p.Do("hold throttle 13");
 		Assert.Contains("+ mesh Lower/deck lightmap CPLM/LightmapFar-3", down);
 		Assert.Contains("- mesh Upper/deck", down);
@@ -89,7 +98,7 @@ public class WorldTests
 		GameObject.Find("Player/Car").rigidbody.isKinematic = true;
 		GameObject.Find("Player/Car").GetComponent<CarBehavior>().enabled = false;
 		var shadow = GameObject.Find("Player/Car/shadow").transform;
-		foreach (var (height, levels) in new[] { (1f, "Upper TunnelUpper"), (-0.1f, "Upper TunnelUpper"), (-2f, "Upper TunnelUpper TunnelLower"), (-0.2f, "Upper TunnelUpper TunnelLower"),
+		foreach (var (height, levels) in new[] { (1f, "Upper TunnelUpper"), (-0.1f, "Upper TunnelUpper"), (-2f, "Upper TunnelUpper TunnelLower"), (-0.2f, "Upper TunnelUpper"),
 			(-6f, "TunnelLower Lower"), (-4.5f, "TunnelLower Lower"), (-9f, "TunnelLower Lower"), (0.5f, "Upper TunnelUpper") })
 		{
 			shadow.position = new Vector3(0, height, 0);
