@@ -24,7 +24,8 @@ public class SecretCardController : MonoBehaviour {
 		}
 		myTransform=transform;
 		lcontrol=GameObject.Find("_logic").GetComponent<LevelController>();
-		// This is a running total over all cards. Each saved card writes this value plus one.
+		// This is a running total over all cards. Each saved card reads it again and writes it
+		// plus one, so the other cards of the level count too.
 		totalCards=PlayerPrefs.HasKey("sys_sct") ? PlayerPrefs.GetInt("sys_sct") : 0;
 		// sys_scdesc is written once the first description hint has been shown for 6 seconds.
 		firstCard=!PlayerPrefs.HasKey("sys_scdesc");
@@ -65,6 +66,7 @@ public class SecretCardController : MonoBehaviour {
 			// saves nothing, so the card appears again next time.
 			if (collected && !ended){
 				if (lcontrol.levelHasFinished && lcontrol.FinishVictory.active){
+					totalCards=PlayerPrefs.GetInt("sys_sct");
 					PlayerPrefs.SetInt("sys_sct",totalCards+1);
 					PlayerPrefs.SetInt("sys_scc_"+cardID,0);
 					Instantiate(Resources.Load("Prefabs/Gui/gui_card_success"),Vector3.zero,Quaternion.identity);

@@ -218,11 +218,13 @@ public class MissionTests
 	[Fact]
 	public void ASecretCardIsCollectedOnTheWayCountedOnVictoryAndTheTwelfthUnlocksLaw()
 	{
-		var p = Level("Carpark_Common", "sys_sct=11");
+		// a second card on the way: each card saved counts
+		var p = Level("Carpark_Common", "sys_sct=10");
+		((GameObject)Object.Instantiate(GameObject.Find("secretCard"), new Vector3(-1.2f, 0.5f, 8), Quaternion.identity)).GetComponent<SecretCardController>().cardID = 2;
 		string log = p.Do("wait 4", Park);
 		Assert.Contains("+ text gui_card_collected_caption: \"Secret card found\"", log);
 		Assert.Contains("- secret secretCard/card", log);
-		Assert.Equal(11, PlayerPrefs.GetInt("sys_sct"));
+		Assert.Equal(10, PlayerPrefs.GetInt("sys_sct"));
 		log = p.Do(Stop, "wait 4", "wait 2");
 		Assert.Contains("+ text gui_card_success_caption: \"Secret card saved\"", log);
 		Assert.Contains("Law UNLOCKED!", log);
