@@ -71,9 +71,8 @@ public class ParkingZoneController : MonoBehaviour
 	
 	IEnumerator waitForPoints()
 	{
-		// Waits until either car point exists, so a Find below can still return null if only one
-		// is present.
-		while (!GameObject.Find("point_frontal") && !GameObject.Find("point_rear"))
+		// Waits until both car points exist.
+		while (!GameObject.Find("point_frontal") || !GameObject.Find("point_rear"))
 		{
 			yield return new WaitForEndOfFrame();
 		}
@@ -161,7 +160,7 @@ public class ParkingZoneController : MonoBehaviour
 				}
 			} else
 			{
-				if (levelControl.currentZoneID != id && state != States.Inactive)
+				if (levelControl.currentZoneID != id && levelControl.currentZoneID + 1 != id && state != States.Inactive)
 				{
 					state = States.Inactive;
 					renderer.material.SetColor("_TintColor", inactiveColor);
