@@ -95,8 +95,9 @@ public class CarSoundController : MonoBehaviour
 		}
 		else if(EngineBlend.source != null)
 		{
-			// With no blend type the blend source is removed, so FixedUpdate's switch never
-			// touches it.
+			// With no blend type the blend source is removed, from allSources too, so neither
+			// FixedUpdate's switch nor startingDelay's loop touches it.
+			allSources = System.Array.FindAll(allSources, src => src != EngineBlend.source);
 			Destroy(EngineBlend.source);
 		}
 		StartEngine.source.clip = StartEngine.clip;
@@ -298,8 +299,7 @@ public class CarSoundController : MonoBehaviour
 			{
 				wheelSlipVelo += wheel.slipVelo;
 			}
-			// Averages over four wheels regardless of how many the axles hold.
-			wheelSlipVelo *= 0.25f;
+			wheelSlipVelo /= axles.allWheels.Length;
 			Skid.source.volume = Mathf.Clamp(wheelSlipVelo * 0.00775f, 0, Skid.volume);
 			Skid.source.pitch = Skid.pitch;
 			// Below 0.01 the skid is fully silenced to remove faint hiss from tiny slips.
