@@ -936,7 +936,9 @@ public static class IO
 
 		try {
 
+			Texture2D placeholder = adTex2d;
 			adTex2d = fromPhysicalCache(fileTag);
+			UnityEngine.Object.Destroy(placeholder);
 
 		} catch (Exception ex) {
 			
@@ -948,6 +950,7 @@ public static class IO
 		// missing load, counts as a cache miss and a fresh 2x2 texture is returned.
 		if(adTex2d.width > 100) return adTex2d;
 
+		UnityEngine.Object.Destroy(adTex2d);
 		return new Texture2D(2, 2);
 		
 	}

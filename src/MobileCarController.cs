@@ -282,7 +282,7 @@ public class MobileCarController : CarController
 
                     // Release is checked even while controls are disabled, so a finger lifted
                     // during a freeze still lets the wheel recentre.
-                    if (touch.phase == TouchPhase.Ended && touch.fingerId == wheelTouchId)
+                    if ((touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) && touch.fingerId == wheelTouchId)
 					{
 						wheelBeingHeld = false;
                         wheelTouchId = -1;

@@ -78,13 +78,17 @@ public class NaviGuide : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Forces the arrow on shortly after the level loads; volume is lowered for this first cue.
+	/// Forces the arrow on shortly after the level loads; volume is lowered for this first cue only.
 	/// </summary>
 	IEnumerator leadFirst()
 	{
+		float volume = feedback.volume;
 		feedback.volume = 0.15f;
 		yield return new WaitForSeconds(4.1f);
 		state = GuideStateCollection.Next;
+		yield return null;
+		while (feedback.isPlaying) {yield return null;}
+		feedback.volume = volume;
 	}
 	
 	void Update()
