@@ -1,6 +1,6 @@
 // The traffic of the mission scenes, in its plainest working form: an NPC car on the left lane that a starter
 // zone across the player's way starts, with its sounds, lights and waypoints (each scene its own route and
-// reaction to the player's contact); a parked NPC; and the police siren that the Law car carries.
+// reaction to the player's contact); two parked NPCs; and the police siren that the Law car carries.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -30,8 +30,8 @@ namespace Host
 			["Carpark_Common"] = (Contact.ParkBlink, new[] { new Waypoint(-9, 14, Order.WaitBlinkLeftFwd, 15, 15), new Waypoint(-12, 24, Order.WaitBeforeReverse, 15, 8, 0.5f), new Waypoint(-9, 14, Order.FinishHold, 15, 8) }),
 			// a fast leg, a slow one to a wait blinking right, then it parks
 			["Carpark_Cargo"] = (Contact.Hold, new[] { new Waypoint(-9, 16, Order.ForwardNext, 25, 8), new Waypoint(-9, 32, Order.WaitBlinkRightFwd, 12, 8, 2), new Waypoint(-6, 44, Order.FinishPark, 12, 8) }),
-			// up the lane, back down it in reverse and round again
-			["Carpark_Strong"] = (Contact.Ignore, new[] { new Waypoint(-9, 16, Order.ForwardNext, 25, 10), new Waypoint(-9, 34, Order.ReverseNext, 25, 12), new Waypoint(-9, 10, Order.FinishForwardLoop, 15, 10) }),
+			// up the lane, back down it in reverse, slowly for the last part, and round again
+			["Carpark_Strong"] = (Contact.Ignore, new[] { new Waypoint(-9, 16, Order.ForwardNext, 25, 10), new Waypoint(-9, 34, Order.ReverseNext, 25, 12), new Waypoint(-9, 20, Order.ReverseNext, 25, 6), new Waypoint(-9, 10, Order.FinishForwardLoop, 15, 10) }),
 			// waits before going up and before reversing down part of the way, then reverses on to the first waypoint and round again
 			["Carpark_Rapid"] = (Contact.HoldBlink, new[] { new Waypoint(-9, 16, Order.WaitBeforeForward, 20, 12), new Waypoint(-9, 34, Order.WaitBeforeReverse, 20, 12), new Waypoint(-9, 24, Order.FinishReverseLoop, 20, 6) }),
 			// a wait blinking left, then it stays where it stops, a car without a driver
@@ -43,20 +43,24 @@ namespace Host
 			["Channel_C"] = (Contact.Ignore, new[] { new Waypoint(-9, 16, Order.ForwardNext, 20, 8), new Waypoint(-9, 36, Order.FinishDestory, 20, 8) }),
 		};
 
-		/// <summary>Adds the mission scene's traffic: its NPC, started by a zone across the player's way, and a parked NPC.</summary>
+		/// <summary>Adds the mission scene's traffic: its NPC, started by a zone across the player's way, and two parked NPCs.</summary>
 		public static void Add()
 		{
 			var (contact, route) = Routes[Application.loadedLevelName];
 			Traffic(Starter(Obj("npc_starter", null, new Vector3(0, 0, 4)), new Vector3(6, 1, 1)), NpcStart, route, contact);
 
-			// a parked NPC on the right, skinned by the quality setting
-			var parked = Obj("parked_npc", Obj("parked_cars").transform, new Vector3(9, CarPrefabs.WheelHeight, 10));
-			var skin = parked.AddComponent<NpcStaticController>();
-			skin.selectColor = NpcStaticController.NpcColorCollection.SetB;
-			skin.Chassies = new[] { Painted("parked_chassis", parked, 0, 0.45f, 0) };
-			skin.Wheels = new[] { Painted("parked_wheel_FL", parked, -0.8f, 0, 1.3f), Painted("parked_wheel_FR", parked, 0.8f, 0, 1.3f),
-				Painted("parked_wheel_RL", parked, -0.8f, 0, -1.3f), Painted("parked_wheel_RR", parked, 0.8f, 0, -1.3f) };
-			WorldScenes.Piece(parked, "parked", n => { var m = skin.Chassies[0].renderer.sharedMaterial; return " material " + m.name + (m.mainTexture != null ? ", texture " + m.mainTexture.name : ""); });
+			// two parked NPCs on the right, each in its colour set, skinned by the quality setting
+			var cars = Obj("parked_cars").transform;
+			foreach (var (name, z, color) in new[] { ("parked_npc", 10f, NpcStaticController.NpcColorCollection.SetB), ("parked_npc_2", 16f, NpcStaticController.NpcColorCollection.SetC) })
+			{
+				var parked = Obj(name, cars, new Vector3(9, CarPrefabs.WheelHeight, z));
+				var skin = parked.AddComponent<NpcStaticController>();
+				skin.selectColor = color;
+				skin.Chassies = new[] { Painted("parked_chassis", parked, 0, 0.45f, 0) };
+				skin.Wheels = new[] { Painted("parked_wheel_FL", parked, -0.8f, 0, 1.3f), Painted("parked_wheel_FR", parked, 0.8f, 0, 1.3f),
+					Painted("parked_wheel_RL", parked, -0.8f, 0, -1.3f), Painted("parked_wheel_RR", parked, 0.8f, 0, -1.3f) };
+				WorldScenes.Piece(parked, "parked", n => { var m = skin.Chassies[0].renderer.sharedMaterial; return " material " + m.name + (m.mainTexture != null ? ", texture " + m.mainTexture.name : ""); });
+			}
 		}
 
 		/// <summary>Makes <paramref name="go"/> a starter zone: a trigger box of <paramref name="size"/> standing on its position.</summary>
@@ -116,6 +120,7 @@ namespace Host
 
 			var sfx = Obj("Sfx", car.transform, Vector3.zero);
 			var snd = car.AddComponent<NpcCarSound>();
+			snd.engineState = NpcCarSound.EngineState.Off; // it stands with its engine off until started
 			NpcCarSound.CarAudio A(string n, float seconds, bool loop) { return new NpcCarSound.CarAudio { source = Sound(Obj("npc_" + n, sfx.transform, Vector3.zero), "npc_" + n, seconds, false, loop), volume = 1, pitch = 1 }; }
 			snd.Throttle = A("throttle", 1, true); snd.Idle = A("idle", 1, true); snd.Transmission = A("transmission", 1, true); snd.Brake = A("brake", 1, true);
 			snd.TransmissionInReverseOnly = true;

@@ -68,8 +68,9 @@ public class NpcLightFx : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		// After contact the normal light logic stops entirely; only the hazard branch below runs.
-		if (!car.contacted)
+		// After contact the normal light logic stops, unless the contact is ignored; only the
+		// hazard branch below runs.
+		if (!car.contacted || car.onContact == NpcSimpleController.ContactCollection.Ignore)
 		{
 		if (scontrol.engineState == NpcCarSound.EngineState.Run)
 		{
@@ -266,9 +267,9 @@ public class NpcLightFx : MonoBehaviour
 		
 		while (t < 1.0f)
 		{
-			// Division binds first, so this is the clip time plus a tiny offset; the loop ends
-			// once the start clip has played past one second.
-			t = scontrol.StartEngine.source.time + 0.001f / scontrol.StartEngine.source.clip.length;
+			// The share of the start clip played; the loop ends once the engine runs, when the clip
+			// is over.
+			t = scontrol.engineState == NpcCarSound.EngineState.Run ? 1.0f : scontrol.StartEngine.source.time / scontrol.StartEngine.source.clip.length;
 			mod = IgnationModulation.Evaluate(t);
 			
 			// Alpha is fixed at 0.5 while RGB scale with mod, e.g. mod 0.5 halves each channel.
@@ -312,7 +313,7 @@ public class NpcLightFx : MonoBehaviour
 		
 		while (t < 1.0f)
 		{
-			t = scontrol.StopEngine.source.time + 0.001f / scontrol.StopEngine.source.clip.length;
+			t = scontrol.engineState == NpcCarSound.EngineState.Off ? 1.0f : scontrol.StopEngine.source.time / scontrol.StopEngine.source.clip.length;
 			mod = ShutdownModulation.Evaluate(t);
 			
 			Color brakeColorMod = new Color(Brake.glowColor.r * mod, Brake.glowColor.g * mod, Brake.glowColor.b * mod, 0.5f);
@@ -354,7 +355,7 @@ public class NpcLightFx : MonoBehaviour
 			
 			while (t < 1.0f)
 			{
-				t = scontrol.StopEngine.source.time + 0.001f / scontrol.StopEngine.source.clip.length;
+				t = scontrol.engineState == NpcCarSound.EngineState.Off ? 1.0f : scontrol.StopEngine.source.time / scontrol.StopEngine.source.clip.length;
 				mod = ShutdownModulation.Evaluate(t);
 				
 				Color brakeColorMod = new Color(Brake.glowColor.r * mod, Brake.glowColor.g * mod, Brake.glowColor.b * mod, 0.5f);

@@ -89,7 +89,7 @@ public class NpcSimpleController : MonoBehaviour
 			outText = GameObject.Find("outText").GetComponent<GUIText>();
 
 		// A car placed with its engine off starts as already parked so a Park task does not shut
-		// it down again.
+		// it down again, until its trigger starts it.
 		alreadyPark = scontrol.engineState == NpcCarSound.EngineState.Off;
 		
 		// Requires at least one waypoint under WaypointGroup, since these index
@@ -109,6 +109,7 @@ public class NpcSimpleController : MonoBehaviour
 			scontrol.ignate = true;
 			ccontrol.gearTask = NpcCarController.GearTask.Drive;
 			startedByTrigger = true;
+			alreadyPark = false;
 		}
 
 		if (scontrol.engineState == NpcCarSound.EngineState.Run)
@@ -130,11 +131,11 @@ public class NpcSimpleController : MonoBehaviour
 		 dynamicVars();
 		 if (!ended) cycleWaypoints();
 
-		// Contact reaction runs once and also ends waypoint cycling.
+		// Contact reaction runs once and, unless it is Ignore, also ends waypoint cycling.
 		if (contacted && !contactExecuted)
 		{
 			contactExecuted = true;
-			ended = true;
+			if (onContact != ContactCollection.Ignore) ended = true;
 			switch (onContact)
 			{
 				case ContactCollection.Hold: 		StopAllCoroutines(); task = TaskCollection.Hold;	break;
@@ -153,9 +154,9 @@ public class NpcSimpleController : MonoBehaviour
 	{
 		if (info.contacts.Length > 0)
 		{
-			// Assumes the hit collider sits two levels below the player root; a shallower
-			// hierarchy throws here.
-			string colliderRootName = info.contacts[0].otherCollider.transform.parent.transform.parent.name;
+			// The root of the hit collider's hierarchy, so a parentless object such as the ground
+			// counts as itself.
+			string colliderRootName = info.contacts[0].otherCollider.transform.root.name;
 			if (colliderRootName == "Player")
 			{
 				contacted = true;

@@ -109,7 +109,7 @@ public class NpcStaticController : MonoBehaviour {
 		// Both assets must load. Otherwise a warning is logged and every renderer keeps the
 		// material it already had.
 		if (loadedTex != null && loadedMat != null) {
-			applyMat = loadedMat;
+			applyMat = new Material(loadedMat);
 			applyMat.mainTexture = null;
 			applyMat.mainTexture = loadedTex;
 		}

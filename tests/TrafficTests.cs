@@ -59,8 +59,10 @@ public class TrafficTests
 		Assert.InRange((Npc.transform.position - Waypoint(3).transform.position).magnitude, 0, Waypoint(3).collectRange);
 		log = p.Do("tilt -0.3 0 -1", "hold throttle 2.5", "tilt 0 0 -1", "hold throttle 1");
 		foreach (var e in new[] { "- sound npc_idle", "+ sound npc_stop_engine", "+ sound snd_crash_slow" }) Assert.Contains(e, log);
-		log = p.Do("wait 1");
-		foreach (var e in new[] { "- light npc_headlights", "+ light npc_blinker_left", "+ light npc_blinker_right" }) Assert.Contains(e, log);
+		// the lights fade while the stop sound plays and go off with it, then the hazards blink
+		Assert.DoesNotContain("- light npc_headlights", p.Do("wait 1"));
+		log = p.Do("wait 0.5");
+		foreach (var e in new[] { "- sound npc_stop_engine", "- light npc_headlights", "+ light npc_blinker_left", "+ light npc_blinker_right" }) Assert.Contains(e, log);
 
 		p = MissionTests.Level("Carpark_Law", "_io_LC=5");
 		Assert.Contains("+ texture sirenButton", p.Do("wait 4"));
@@ -81,18 +83,22 @@ public class TrafficTests
 
 	static IEnumerable<Task> Tasks(List<(Task task, bool reverse, int kmh)> seen) { return seen.Select(s => s.task).Where((t, i) => i == 0 || t != seen[i - 1].task); }
 
+	/// <summary>The speeds seen on the first leg driven in reverse.</summary>
+	static List<int> Back(List<(Task task, bool reverse, int kmh)> seen) { return seen.SkipWhile(s => s.task != Task.DriveRvs).TakeWhile(s => s.task == Task.DriveRvs).Select(s => s.kmh).ToList(); }
+
 	[Fact]
 	public void WaypointsAreTakenInOrderWithTheSpeedLimitsOfTheLastOneReachedAndLoopBack()
 	{
-		// Strong: on up the lane (25 km/h), back down it in reverse (12 km/h), forward round again
+		// Strong: on up the lane (25 km/h), back down it in reverse (12 km/h), the last part slowly (6 km/h: the waypoint after the switch to reverse is not skipped), forward round again
 		var seen = Watch(Started("Carpark_Strong"));
 		Assert.InRange(seen.Where(s => !s.reverse).Max(s => s.kmh), 24, 28);
 		Assert.InRange(seen.Where(s => s.reverse).Max(s => s.kmh), 11, 14);
+		Assert.InRange(Back(seen).Skip(Back(seen).Count - 4).Max(), 5, 7);
 		Assert.Equal(new[] { Task.DriveFwd, Task.DriveRvs, Task.DriveFwd, Task.DriveRvs }, Tasks(seen).Take(4));
 		// Rapid: a wait before going up, one before reversing down to the last waypoint, from which it reverses slowly (6 km/h) to the first and round again
 		seen = Watch(Started("Carpark_Rapid"));
 		Assert.Equal(new[] { Task.DriveFwd, Task.Hold, Task.DriveFwd, Task.Hold, Task.DriveRvs, Task.Hold, Task.DriveFwd }, Tasks(seen).Take(7));
-		var back = seen.SkipWhile(s => s.task != Task.DriveRvs).TakeWhile(s => s.task == Task.DriveRvs).Select(s => s.kmh).ToList();
+		var back = Back(seen);
 		Assert.InRange(back.Max(), 11, 14);
 		Assert.InRange(back.Skip(back.Count - 4).Max(), 5, 7);
 	}
@@ -141,6 +147,8 @@ public class TrafficTests
 			var at = npc.transform.position;
 			log += p.Do("wait 3");
 			Assert.True(reaction == Contact.Ignore == (npc.transform.position - at).magnitude > 1, scene + " moved from " + at + " to " + npc.transform.position);
+			// ignored, the contact leaves the route going on: from reverse to the next waypoints, forward round again
+			if (reaction == Contact.Ignore) Assert.Contains("- light npc_reverse_lights", p.Do("wait 12"));
 			Assert.Equal(reaction == Contact.HoldBlink, log.Contains("light npc_blinker_left") && log.Contains("light npc_blinker_right"));
 			if (reaction == Contact.Park) Assert.Equal(NpcCarSound.EngineState.Off, snd.engineState);
 			Assert.Equal(reaction == Contact.MakeStatic, !npc.GetComponent<NpcSimpleController>() && npc);
@@ -163,12 +171,14 @@ public class TrafficTests
 	}
 
 	[Fact]
-	public void TheParkedNpcsSkinFollowsTheQualityAndLowMemoryTakesTheLowSetA()
+	public void TheParkedNpcsSkinFollowsTheQualityAndItsColourSetAndLowMemoryTakesTheLowSetA()
 	{
-		foreach (var (quality, lram, tex, mat) in new[] { (0, 0, "npc_lo_col_b_x48", "NPC_low"), (3, 0, "npc_hi_col_b_x24", "NPC_high"), (3, 1, "npc_lo_col_a_x48", "NPC_low") })
+		foreach (var (quality, lram, tex, tex2, mat) in new[] { (0, 0, "npc_lo_col_b_x48", "npc_lo_col_c_x48", "NPC_low"), (3, 0, "npc_hi_col_b_x24", "npc_hi_col_c_x24", "NPC_high"), (3, 1, "npc_lo_col_a_x48", "npc_lo_col_a_x48", "NPC_low") })
 		{
 			var p = MissionTests.Level("Carpark_Common", "_io_set_Quality=" + quality, "sysLRAM=" + lram);
-			Assert.Contains("parked parked_cars/parked_npc material " + mat + ", texture " + tex, p.Do("screen"));
+			string screen = p.Do("screen");
+			Assert.Contains("parked parked_cars/parked_npc material " + mat + ", texture " + tex, screen);
+			Assert.Contains("parked parked_cars/parked_npc_2 material " + mat + ", texture " + tex2, screen);
 			var mats = new[] { "parked_chassis", "parked_wheel_FL", "parked_wheel_RR" }.Select(n => GameObject.Find(n).renderer.sharedMaterial).Distinct().ToList();
 			Assert.Single(mats);
 			Assert.Equal((tex, mat), (mats[0].mainTexture.name, mats[0].name));
