@@ -160,11 +160,6 @@ public class ParkingZoneController : MonoBehaviour
 				}
 			} else
 			{
-				if (levelControl.currentZoneID != id && levelControl.currentZoneID + 1 != id && state != States.Inactive)
-				{
-					state = States.Inactive;
-					renderer.material.SetColor("_TintColor", inactiveColor);
-				}
 				if (levelControl.currentZoneID + 1 == id && state != States.Next)
 				{
 					state = States.Next;
@@ -174,6 +169,11 @@ public class ParkingZoneController : MonoBehaviour
 				{
 					state = States.Active;
 					renderer.material.SetColor("_TintColor", activeColor);
+				}
+				if (levelControl.currentZoneID != id && levelControl.currentZoneID + 1 != id && state != States.Inactive)
+				{
+					state = States.Inactive;
+					renderer.material.SetColor("_TintColor", inactiveColor);
 				}
 			}
 			
