@@ -4,7 +4,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J26 house ad, J27 statistics, J28 interstitial, against a server on this machine.</summary>
+/// <summary>The house ad, the statistics and the interstitial, against a server on this machine.</summary>
 public class AdTests
 {
 	static byte[] Jpg(int w, int h)

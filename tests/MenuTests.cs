@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J4–J12: the main menu and the steering suggestion, as the program runs them.</summary>
+/// <summary>The main menu and the steering suggestion, as the program runs them.</summary>
 public class MenuTests
 {
 	/// <summary>A run started in <paramref name="scene"/> on a data folder holding the given saved ints ("key=value"), as a player would write them.</summary>

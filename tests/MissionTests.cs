@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13–J21 and J23: playing a mission, as the program runs it.</summary>
+/// <summary>Playing a mission and finding its secret cards, as the program runs it.</summary>
 public class MissionTests
 {
 	/// <summary>A first start writes the defaults (normal difficulty, car 1, mission 1, car park); the settings given as

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 first start, J2 privacy policy, J3 loading screens, as the program runs them.</summary>
+/// <summary>The first start, the privacy policy and the loading screens, as the program runs them.</summary>
 public class StartupTests
 {
 	[Fact]

@@ -9,7 +9,7 @@ using Gear = NpcCarController.GearTask;
 using Order = NpcWaypoint.ArrivalOrders;
 using Task = NpcSimpleController.TaskCollection;
 
-/// <summary>J22: traffic in the mission scenes, as the program builds and runs them, and the rules it rests on.</summary>
+/// <summary>Traffic in the mission scenes, as the program builds and runs them, and the rules it rests on.</summary>
 public class TrafficTests
 {
 	static GameObject Npc { get { return GameObject.Find("npc_car"); } }

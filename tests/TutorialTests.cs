@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J29 tutorial, J30 guide link, as the program runs them.</summary>
+/// <summary>The tutorial and the guide link, as the program runs them.</summary>
 public class TutorialTests
 {
 	static string Hint { get { return GameObject.Find("hint").guiText.text; } }

@@ -3,7 +3,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J24 and J25: the world, quality and UI pieces of the scenes, as the program runs them; then the quality
+/// <summary>The world, quality and UI pieces of the scenes, as the program runs them; then the quality
 /// thresholds, the car park's height bands and the screen size tiers they rest on.</summary>
 public class WorldTests
 {
