@@ -153,7 +153,7 @@ public class HudElement : MonoBehaviour
 			GameObject textObje = new GameObject(name + "_attachedText");
 			textObje.transform.parent = transform;
 			// One unit in front of the texture so the label draws on top.
-			textObje.transform.localPosition = new Vector3(0f, 0f, (float)position.zOrder + 1f);
+			textObje.transform.localPosition = new Vector3(0f, 0f, position.zOrder + 1f);
 			textObje.AddComponent<GUIText>();
 
 			textNode = textObje.guiText;

@@ -1088,11 +1088,10 @@ public class MainMenuController : MonoBehaviour
 		
 		float outside,fromPos,toPos;
 
-		if( (int)dir==0 || dir == MenuTextButton.ShwubbleProps.Side.Right ){
-			// Only the Left side, value 0, is tested by number. Left and Bottom move to the
-			// negative side of the origin, and Right and Top to the positive side, each by
-			// DistanceInPercent beyond the origin.
-			outside = ( (int)dir==0 ) ? -(origine.x+button.shwubbleParameter.DistanceInPercent) : (origine.x+button.shwubbleParameter.DistanceInPercent);
+		if( dir == MenuTextButton.ShwubbleProps.Side.Left || dir == MenuTextButton.ShwubbleProps.Side.Right ){
+			// Left and Bottom move to the negative side of the origin, and Right and Top to the
+			// positive side, each by DistanceInPercent beyond the origin.
+			outside = ( dir == MenuTextButton.ShwubbleProps.Side.Left ) ? -(origine.x+button.shwubbleParameter.DistanceInPercent) : (origine.x+button.shwubbleParameter.DistanceInPercent);
 			fromPos = (flyIn == true) ? outside : origine.x;
 			toPos = (flyIn == true) ? origine.x : outside;
 		}else{
@@ -1116,7 +1115,7 @@ public class MainMenuController : MonoBehaviour
 			// it ends after about half a second.
 			lerp += Time.deltaTime * driveSpeed;
 		
-			button.transform.position = ((int)dir==0 || dir == MenuTextButton.ShwubbleProps.Side.Right ) ? new Vector3(Mathf.Lerp(fromPos, toPos, lerp), origine.y, button.Position.zOrder) : new Vector3(origine.x, Mathf.Lerp(fromPos, toPos, lerp), button.Position.zOrder);
+			button.transform.position = (dir == MenuTextButton.ShwubbleProps.Side.Left || dir == MenuTextButton.ShwubbleProps.Side.Right ) ? new Vector3(Mathf.Lerp(fromPos, toPos, lerp), origine.y, button.Position.zOrder) : new Vector3(origine.x, Mathf.Lerp(fromPos, toPos, lerp), button.Position.zOrder);
 			// When flying in, alpha rises as lerp squared, so the text stays faint at first. When
 			// flying out, alpha falls linearly from the font's own alpha.
 			button.guiText.material.color = (flyIn == true) ? new Color(fontColor.r, fontColor.g, fontColor.b, Mathf.Pow(lerp, 2)) : new Color(fontColor.r, fontColor.g, fontColor.b, fontColor.a-lerp);

@@ -150,7 +150,7 @@ public class wsSuperAd : MonoBehaviour
 				break;
 			case SuperAdModes.SmartRefAlign:
 				displayTex.transform.position = ReferenceField.transform.position;
-				displayTex.pixelInset = getAttachedRect((float)tex.width, (float)tex.height, ReferenceField.pixelInset);
+				displayTex.pixelInset = getAttachedRect(tex.width, tex.height, ReferenceField.pixelInset);
 				break;
 			case SuperAdModes.TextureOnly:
 				Destroy(displayTex.gameObject);
