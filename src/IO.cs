@@ -661,8 +661,7 @@ public static class IO
 				int requiredStars = IO.Car[index].requiredStars;
 				// A car unlocks from the stars earned on the previous car, not on itself; with
 				// Cargo needing 9, the Common car must have at least 9 stars before Cargo opens.
-				bool boolean = IO.Ranking.getOverallRank(IO.Car[index-1].Name) >= requiredStars ? false : true;
-				return boolean;
+				return IO.Ranking.getOverallRank(IO.Car[index-1].Name) >= requiredStars ? false : true;
 			}
 			else return false;
 
@@ -677,8 +676,7 @@ public static class IO
 				// A theme unlocks from the stars of the theme before it on the same car; Channel
 				// needing 15 means 15 stars across the Carpark missions of that car, at most 3 per
 				// mission.
-				bool boolean = IO.Ranking.getThemeRank(IO.Car[index].Name, themeIndex-1) >= requiredStars ? false : true;
-				return boolean;
+				return IO.Ranking.getThemeRank(IO.Car[index].Name, themeIndex-1) >= requiredStars ? false : true;
 			}
 			else return false;
 
@@ -692,16 +690,14 @@ public static class IO
 				// Law opens either when the counter stored under sys_sct reaches 12 or when total
 				// stars across all cars reach Law's own requiredStars (120), whichever comes
 				// first.
-				bool boolean = PlayerPrefs.GetInt("sys_sct") >= 12 || IO.Ranking.getTotalRank() >= Car[4].requiredStars;
-				return boolean;
+				return PlayerPrefs.GetInt("sys_sct") >= 12 || IO.Ranking.getTotalRank() >= Car[4].requiredStars;
 			}
 			else if(carName == "Bolt")
 			{
 				int totalRank = IO.Ranking.getTotalRank();
 				// Bolt opens only from total stars, compared against Bolt's own requiredStars
 				// (60).
-				bool boolean = totalRank >= Car[5].requiredStars;
-				return boolean;
+				return totalRank >= Car[5].requiredStars;
 			}
 			else return false;
 
@@ -833,8 +829,7 @@ public static class IO
 
 			// Sums exactly the first six cars by index; adding a car to Car needs a term here or
 			// its stars are left out of the total.
-			int rank = getOverallRank(IO.Car[0].Name) + getOverallRank(IO.Car[1].Name) + getOverallRank(IO.Car[2].Name) + getOverallRank(IO.Car[3].Name) + getOverallRank(IO.Car[4].Name) + getOverallRank(IO.Car[5].Name);
-			return rank;
+			return getOverallRank(IO.Car[0].Name) + getOverallRank(IO.Car[1].Name) + getOverallRank(IO.Car[2].Name) + getOverallRank(IO.Car[3].Name) + getOverallRank(IO.Car[4].Name) + getOverallRank(IO.Car[5].Name);
 			
 		}
 		

@@ -1268,7 +1268,6 @@ public class MainMenuController : MonoBehaviour
 		}else{
 			// Entry 4 alone shows the card counter and starts waitForTextField to fill it in.
 			if(arrayIndex==4){
-				string selCar = IO.Car[arrayIndex].Name;			
 				int pCard = IO.Car[arrayIndex].requiredStars;
 				
 				carSelectionMenu.start.SwitchAltCaption(1);

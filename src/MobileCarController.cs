@@ -67,7 +67,6 @@ public class MobileCarController : CarController
 	//////// METHODS /////////
 	private void Awake()
 	{
-		bool hd = IO.Settings.IsHD;
 		inputType = IO.Settings.InputHud;
 		
 		float w = Screen.width;
@@ -458,7 +457,6 @@ public class MobileCarController : CarController
 	IEnumerator LateResize()
 	{
 		//resize
-		Vector2 screen = new Vector2(Screen.width, Screen.height);
 		float ssMul = IO.Settings.SizeMul;
 		
 		// SizeMul 1 and ControlButtonSize 3 give 112 + 18 = 130, so the inset is (-65, -65, 130,
@@ -502,8 +500,7 @@ public class MobileCarController : CarController
         float p1 = -steeringWheel.maximumAngle - steeringWheel.maximumAngle;
         float p2 = -2;
         float p4 = p2 / p1;
-        float convAngle = -wheelAngle * p4;
-        wheelAngleConverted = convAngle;
+        wheelAngleConverted = -wheelAngle * p4;
 	}
 
 	void OnGUI()

@@ -272,8 +272,7 @@ public class NaviGuide : MonoBehaviour
 	float deviationAngle()
 	{
 		navPoint.LookAt(new Vector3(lcontrol.arrowMarker.position.x, navPoint.position.y, lcontrol.arrowMarker.position.z));
-		float d = Mathf.DeltaAngle(eye.rotation.eulerAngles.y, navPoint.rotation.eulerAngles.y);
-		return d;
+		return Mathf.DeltaAngle(eye.rotation.eulerAngles.y, navPoint.rotation.eulerAngles.y);
 	}
 	
 	void hideImmediate()

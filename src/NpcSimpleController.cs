@@ -169,8 +169,7 @@ public class NpcSimpleController : MonoBehaviour
 		Vector3 wpTarget = new Vector3(waypoints[targetedWaypoint].transform.position.x, navi.position.y, waypoints[targetedWaypoint].transform.position.z);
 		navi.LookAt(wpTarget);
 		// In reverse the heading is turned 180 degrees so the tail aims at the waypoint.
-		float deltaAngle = Mathf.DeltaAngle(task == TaskCollection.DriveFwd ? myChassie.rotation.eulerAngles.y : myChassie.rotation.eulerAngles.y - 180, navi.rotation.eulerAngles.y);
-		return deltaAngle;
+		return Mathf.DeltaAngle(task == TaskCollection.DriveFwd ? myChassie.rotation.eulerAngles.y : myChassie.rotation.eulerAngles.y - 180, navi.rotation.eulerAngles.y);
 	}
 
 	void staticVars()

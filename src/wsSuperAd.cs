@@ -110,7 +110,6 @@ public class wsSuperAd : MonoBehaviour
 
 		if(string.IsNullOrEmpty(data.error)) {
 			var imgUrl = data.text;
-			var useCached = false;
 
 			if (!string.IsNullOrEmpty(imgUrl)) {
 				Texture2D cached = IO.FromAdCache(imgUrl);
