@@ -224,33 +224,33 @@ public class LevelController : MonoBehaviour {
 			activeMissionIndex = LoadMissionID;
 			
 		}else if(ThemeID==1){
-			int value = 0;
+			int missionGroup = 0;
 			// In theme 1 each car owns two adjacent mission groups. Odd mission numbers (1, 3,
 			// ...) pick the first group and even ones the second. For example, car index 2 with
 			// mission number 4 picks group 5.
-			bool hasValue = (LoadMissionID + 1) % 2 != 0;
+			bool oddMission = (LoadMissionID + 1) % 2 != 0;
 			
-			// A car index above 5 leaves value at 0, so group 0 is used.
+			// A car index above 5 leaves missionGroup at 0, so group 0 is used.
 			switch (CarID) {
-			case 0: value = hasValue ? 0 : 1;
+			case 0: missionGroup = oddMission ? 0 : 1;
 				break;
 				
-			case 1: value = hasValue ? 2 : 3;
+			case 1: missionGroup = oddMission ? 2 : 3;
 				break;
-			case 2: value = hasValue ? 4 : 5;
-				break;
-				
-			case 3: value = hasValue ? 6 : 7;
-				break;
-			case 4: value = hasValue ? 8 : 9;
+			case 2: missionGroup = oddMission ? 4 : 5;
 				break;
 				
-			case 5: value = hasValue ? 10 : 11;
+			case 3: missionGroup = oddMission ? 6 : 7;
+				break;
+			case 4: missionGroup = oddMission ? 8 : 9;
+				break;
+				
+			case 5: missionGroup = oddMission ? 10 : 11;
 				break;
 			}
-			activeMissionIndex = value;
+			activeMissionIndex = missionGroup;
 			
-			cTrack = Missions[value];
+			cTrack = Missions[missionGroup];
 		}else{
 			// For any other theme cTrack is never assigned. Only group 0 is kept, and the later
 			// access to cTrack.startPos needs cTrack to be set.
@@ -980,15 +980,15 @@ public class LevelController : MonoBehaviour {
 		
 		if(failedByStuck)
 		{
-			int miltiLang_msg_id = 6;
+			int message = 6;
 			
 			switch(language)
 			{
-			case "English" : resultMessageStuck = this.multiLangStrings[miltiLang_msg_id].English; break;
-			case "German" : resultMessageStuck = this.multiLangStrings[miltiLang_msg_id].German.Length > 1 ? this.multiLangStrings[miltiLang_msg_id].German : this.multiLangStrings[miltiLang_msg_id].English; break;
-			case "French" : resultMessageStuck = this.multiLangStrings[miltiLang_msg_id].French.Length > 1 ? this.multiLangStrings[miltiLang_msg_id].French : this.multiLangStrings[miltiLang_msg_id].English; break;
-			case "Russian" : resultMessageStuck = this.multiLangStrings[miltiLang_msg_id].Russian.Length > 1 ? this.multiLangStrings[miltiLang_msg_id].Russian : this.multiLangStrings[miltiLang_msg_id].English; break;
-			default : resultMessageStuck = this.multiLangStrings[miltiLang_msg_id].English; break;
+			case "English" : resultMessageStuck = this.multiLangStrings[message].English; break;
+			case "German" : resultMessageStuck = this.multiLangStrings[message].German.Length > 1 ? this.multiLangStrings[message].German : this.multiLangStrings[message].English; break;
+			case "French" : resultMessageStuck = this.multiLangStrings[message].French.Length > 1 ? this.multiLangStrings[message].French : this.multiLangStrings[message].English; break;
+			case "Russian" : resultMessageStuck = this.multiLangStrings[message].Russian.Length > 1 ? this.multiLangStrings[message].Russian : this.multiLangStrings[message].English; break;
+			default : resultMessageStuck = this.multiLangStrings[message].English; break;
 			}
 		}
 		
@@ -1282,7 +1282,7 @@ public class LevelController : MonoBehaviour {
 	
 	#endregion
 
-	#region utik
+	#region util
 
 	[System.Serializable]
 	public class SectorTimer

@@ -1152,22 +1152,22 @@ public class MainMenuController : MonoBehaviour
 	/// 13 missions, page 1 (missions 7 to 12) is reachable, but page 2 is not, since 3*6 = 18 &gt;
 	/// 13.
 	/// </summary>
-	void switchPage(int f){
-		int oldst = pageIndex;
-		int maxMti = IO.Car[csIndex-1].Theme[IO.State.LoadTheme].Mission.Length;
-		// newst is the one-based number of the target page. The clamp keeps pageIndex between 0
+	void switchPage(int step){
+		int oldPage = pageIndex;
+		int missionCount = IO.Car[csIndex-1].Theme[IO.State.LoadTheme].Mission.Length;
+		// newPage is the one-based number of the target page. The clamp keeps pageIndex between 0
 		// and 100, so "previous" on page 0 leaves the page where it is.
-		int newst = 1+Mathf.Clamp(pageIndex+f,0,100);
+		int newPage = 1+Mathf.Clamp(pageIndex+step,0,100);
 		
-		if(newst*6 <= maxMti){
-			pageIndex = newst-1;
+		if(newPage*6 <= missionCount){
+			pageIndex = newPage-1;
 		}else{
 			pageIndex = pageIndex;
 		}
 		
 		// The buttons are only redrawn when the page actually changed, so a rejected page turn
 		// costs nothing.
-		if(pageIndex != oldst){
+		if(pageIndex != oldPage){
 			string selCar = IO.Car[csIndex-1].Name;
 			int pageOffset = pageIndex*6;
 			MissionMenu.mButtonA.call(IO.Ranking.getMissionRank(selCar, IO.State.LoadTheme, 1+pageOffset), IO.Ranking.getMissionDifficulty(selCar, IO.State.LoadTheme, 1+pageOffset), 1+pageOffset, true);
@@ -1268,11 +1268,11 @@ public class MainMenuController : MonoBehaviour
 		}else{
 			// Entry 4 alone shows the card counter and starts waitForTextField to fill it in.
 			if(arrayIndex==4){
-				int pCard = IO.Car[arrayIndex].requiredStars;
+				int requiredStars = IO.Car[arrayIndex].requiredStars;
 				
 				carSelectionMenu.start.SwitchAltCaption(1);
 				carSelectionMenu.locked.button.text = string.Empty;
-				carSelectionMenu.rankRequired.setText(IO.Ranking.getTotalRank(), "/"+pCard, false);
+				carSelectionMenu.rankRequired.setText(IO.Ranking.getTotalRank(), "/"+requiredStars, false);
 				
 				carSelectionMenu.rankBase.blend(false);
 				carSelectionMenu.rankRequired.blend(true);		
