@@ -150,13 +150,13 @@ public class HudElement : MonoBehaviour
 
 		if (enableAttachedText)
 		{
-			GameObject textObje = new GameObject(name + "_attachedText");
-			textObje.transform.parent = transform;
+			GameObject textObject = new GameObject(name + "_attachedText");
+			textObject.transform.parent = transform;
 			// One unit in front of the texture so the label draws on top.
-			textObje.transform.localPosition = new Vector3(0f, 0f, position.zOrder + 1f);
-			textObje.AddComponent<GUIText>();
+			textObject.transform.localPosition = new Vector3(0f, 0f, position.zOrder + 1f);
+			textObject.AddComponent<GUIText>();
 
-			textNode = textObje.guiText;
+			textNode = textObject.guiText;
 			textNode.anchor = attachedText.anchor;
 			textNode.alignment = TextAlignment.Center;
 			textNode.pixelOffset = textOffset;

@@ -108,10 +108,10 @@ public class MobileCarController : CarController
 				
 				wheelAngle = 0;
 						
-				float fc = steeringWheel.size * 1.4f;
+				float touchSize = steeringWheel.size * 1.4f;
 				// The grab area is 1.4 times the wheel and centred on it, so a 270-pixel wheel
 				// accepts touches within a 378-pixel square.
-				wheelTouchArea = new Rect(wheelPosition.center.x - fc * 0.5f, wheelPosition.center.y - fc * 0.5f, fc, fc);
+				wheelTouchArea = new Rect(wheelPosition.center.x - touchSize * 0.5f, wheelPosition.center.y - touchSize * 0.5f, touchSize, touchSize);
 
 		
 				// Wheel and tilt modes have no arrow buttons. Only mode 2 keeps them, and only
@@ -163,11 +163,11 @@ public class MobileCarController : CarController
 					// This is a dead zone of ±0.025 on the x tilt. Outside it, the 1.5 power keeps
 					// the sign and softens small tilts. A tilt of 0.4 gives 0.4^1.5 × 2.5 ≈ 0.63,
 					// and a full tilt of 1 gives 2.5, which is not clamped here.
-					float level2 = level < -0.025f ? Mathf.Clamp(level, -1f, -0.025f) : level > 0.025f ? Mathf.Clamp(level, 0.025f, 1f) : 0f;
+					float clampedLevel = level < -0.025f ? Mathf.Clamp(level, -1f, -0.025f) : level > 0.025f ? Mathf.Clamp(level, 0.025f, 1f) : 0f;
 
-					float angleChange = level2 < 0
-								? -Mathf.Pow(-level2, 1.5f)
-								: Mathf.Pow(level2, 1.5f);
+					float angleChange = clampedLevel < 0
+								? -Mathf.Pow(-clampedLevel, 1.5f)
+								: Mathf.Pow(clampedLevel, 1.5f);
 
 					steerInput = angleChange * 2.5f;
 				} else {
@@ -461,8 +461,8 @@ public class MobileCarController : CarController
 		
 		// SizeMul 1 and ControlButtonSize 3 give 112 + 18 = 130, so the inset is (-65, -65, 130,
 		// 130), centred on the button's position.
-		int bntSize =  Mathf.FloorToInt(112 * ssMul) + Mathf.FloorToInt(6 * ssMul) * IO.Settings.ControlButtonSize; 
-		Rect fixedRect = new Rect(-(bntSize * 0.5f), -(bntSize * 0.5f), bntSize, bntSize);
+		int buttonSize =  Mathf.FloorToInt(112 * ssMul) + Mathf.FloorToInt(6 * ssMul) * IO.Settings.ControlButtonSize; 
+		Rect fixedRect = new Rect(-(buttonSize * 0.5f), -(buttonSize * 0.5f), buttonSize, buttonSize);
 		
 		// The buttons keep their earlier insets until this second has passed.
 		yield return new WaitForSeconds(1f);
@@ -497,10 +497,10 @@ public class MobileCarController : CarController
 	{
         // This reduces to steer = -wheelAngle / maximumAngle, so the clamped wheel range maps onto
         // -1..1 with the sign flipped. With maximumAngle 500, a wheelAngle of 250 gives -0.5.
-        float p1 = -steeringWheel.maximumAngle - steeringWheel.maximumAngle;
-        float p2 = -2;
-        float p4 = p2 / p1;
-        wheelAngleConverted = -wheelAngle * p4;
+        float angleRange = -steeringWheel.maximumAngle - steeringWheel.maximumAngle;
+        float steerRange = -2;
+        float rangeRatio = steerRange / angleRange;
+        wheelAngleConverted = -wheelAngle * rangeRatio;
 	}
 
 	void OnGUI()

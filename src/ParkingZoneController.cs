@@ -33,7 +33,7 @@ public class ParkingZoneController : MonoBehaviour
 	public float clearingTime = 3f;
 	bool requestOffset;
 	Color activeColor = new Color(0.816f, 0.698f, 0.373f, 0f), nextColor = new Color(0.627f, 0.588f, 0.471f, 0f), matchColor = new Color(0.808f, 0.808f, 0.808f, 0f), waitColor = new Color(0.357f, 0.522f, 0.776f, 0f);
-	Color clearedColor = new Color(0.459f, 0.702f, 0.337f, 0f), worngTurnColor = new Color(0.98f, 0.451f, 0.404f, 0f), inactiveColor = new Color(0.502f, 0.502f, 0.502f, 0f);
+	Color clearedColor = new Color(0.459f, 0.702f, 0.337f, 0f), wrongTurnColor = new Color(0.98f, 0.451f, 0.404f, 0f), inactiveColor = new Color(0.502f, 0.502f, 0.502f, 0f);
 	[HideInInspector]
 	public bool passed;
 
@@ -88,21 +88,21 @@ public class ParkingZoneController : MonoBehaviour
 		{
 			if (levelControl.currentZoneID == id && !passed && distance < 3f)
 			{
-				float da = Vector3.Distance(cars_front.position, test_front.position);
-				float ra = Vector3.Distance(cars_rear.position, test_rear.position);
-				float cr = Mathf.DeltaAngle(cars_front.rotation.eulerAngles.y, test_front.rotation.eulerAngles.y);
+				float frontDistance = Vector3.Distance(cars_front.position, test_front.position);
+				float rearDistance = Vector3.Distance(cars_rear.position, test_rear.position);
+				float turnAngle = Mathf.DeltaAngle(cars_front.rotation.eulerAngles.y, test_front.rotation.eulerAngles.y);
 				
-				frontChecked = (da < precision);
-				rearChecked = (ra < precision);
+				frontChecked = (frontDistance < precision);
+				rearChecked = (rearDistance < precision);
 				
 				// Counts as a wrong turn when the car points more than 110 degrees away from the
 				// zone's front marker, for example parked back to front.
-				wrongTurn = (cr > 110f || cr < -110f);
+				wrongTurn = (turnAngle > 110f || turnAngle < -110f);
 				
 				if (wrongTurn && state != States.WrongTurn)
 				{
 					state = States.WrongTurn;
-					renderer.material.SetColor("_TintColor", worngTurnColor);
+					renderer.material.SetColor("_TintColor", wrongTurnColor);
 					nguide.state = NaviGuide.GuideStateCollection.uTurn;
 				}
 
@@ -144,12 +144,12 @@ public class ParkingZoneController : MonoBehaviour
 			} else
 			if (levelControl.currentZoneID == id && !passed && distance < 12f)
 			{
-				float cr = Mathf.DeltaAngle(cars_front.rotation.eulerAngles.y, test_front.rotation.eulerAngles.y);
-				wrongTurn = (cr > 110f || cr < -110f);
+				float turnAngle = Mathf.DeltaAngle(cars_front.rotation.eulerAngles.y, test_front.rotation.eulerAngles.y);
+				wrongTurn = (turnAngle > 110f || turnAngle < -110f);
 				if (wrongTurn && state != States.WrongTurn)
 				{
 					state = States.WrongTurn;
-					renderer.material.SetColor("_TintColor", worngTurnColor);
+					renderer.material.SetColor("_TintColor", wrongTurnColor);
 					nguide.state = NaviGuide.GuideStateCollection.uTurn;
 				}
 				if (!wrongTurn && state != States.Active)
@@ -185,13 +185,13 @@ public class ParkingZoneController : MonoBehaviour
 				// treated as consecutive.
 				levelControl.currentZoneID++;
 				levelControl.zonesToComplete--;
-				ZoneID temp = GetComponent<ZoneID>();
-				switch (temp.sectionTimeType)
+				ZoneID zID = GetComponent<ZoneID>();
+				switch (zID.sectionTimeType)
 				{
 				case ZoneID.SectionTimeType.Start:
 					levelControl.sectorTimeOffset();
 					levelControl.sectorTimer.enabled = true;
-					levelControl.sectorTimer.total = temp.GivenSectiontime;
+					levelControl.sectorTimer.total = zID.GivenSectiontime;
 					break;
 				case ZoneID.SectionTimeType.End:
 					levelControl.sectorTimer.enabled = false;
@@ -218,7 +218,7 @@ public class ParkingZoneController : MonoBehaviour
 					break;
 				}
 				// Both components are removed so the zone is never checked or cleared again.
-				Destroy(temp);
+				Destroy(zID);
 				Destroy(this);
 			}
 		}

@@ -399,8 +399,8 @@ public class PolicyController : MonoBehaviour
 	/// </summary>
 	private void arrangeImmediate ()
 	{
-		float c = Screen.width;
-		float u = Screen.height;
+		float width = Screen.width;
+		float height = Screen.height;
 
 		float sphereOffset = IO.Settings.SizeMode () == "ld" ?
 			16f : IO.Settings.SizeMode () == "md"
@@ -408,23 +408,23 @@ public class PolicyController : MonoBehaviour
 
 		// The scroll bar sits at the right edge of the reference panel, inset by sphereOffset.
 		ScrollBar.transform.position = new Vector3 (
-			refTex.transform.position.x + (((refTex.pixelInset.width - (sphereOffset * 2)) * 0.5f) / c),
+			refTex.transform.position.x + (((refTex.pixelInset.width - (sphereOffset * 2)) * 0.5f) / width),
 			refTex.transform.position.y, 
 			2);
 		ScrollBucket.transform.position = new Vector3 (
-			refTex.transform.position.x + (((refTex.pixelInset.width - (sphereOffset * 2)) * 0.5f) / c),
+			refTex.transform.position.x + (((refTex.pixelInset.width - (sphereOffset * 2)) * 0.5f) / width),
 			refTex.transform.position.y, 
 			3);
 
 		// Agree is at the panel's right edge and Info at its left, both half of sphereOffset below
 		// the panel's bottom edge.
 		Agree.transform.position = new Vector3 (
-			refTex.transform.position.x + ((refTex.pixelInset.width * 0.5f) / c),
-			refTex.transform.position.y - ((refTex.pixelInset.height + sphereOffset) * 0.5f / u),
+			refTex.transform.position.x + ((refTex.pixelInset.width * 0.5f) / width),
+			refTex.transform.position.y - ((refTex.pixelInset.height + sphereOffset) * 0.5f / height),
 			2);
 		Info.transform.position = new Vector3 (
-			refTex.transform.position.x - ((refTex.pixelInset.width * 0.5f) / c),
-			refTex.transform.position.y - ((refTex.pixelInset.height + sphereOffset) * 0.5f / u),
+			refTex.transform.position.x - ((refTex.pixelInset.width * 0.5f) / width),
+			refTex.transform.position.y - ((refTex.pixelInset.height + sphereOffset) * 0.5f / height),
 			2);//(Headline and Header were set via editor before being used as references)
 	}
 }

@@ -56,10 +56,10 @@ public class SecretCardController : MonoBehaviour {
 				} else {
 					Instantiate(Resources.Load("Prefabs/Gui/gui_card_collected"),Vector3.zero,Quaternion.identity);
 				}
-				Transform p=myTransform.FindChild("card");
-				Transform pg=myTransform.FindChild("card_glow");
-				Destroy(p.gameObject);
-				Destroy(pg.gameObject);
+				Transform card=myTransform.FindChild("card");
+				Transform cardGlow=myTransform.FindChild("card_glow");
+				Destroy(card.gameObject);
+				Destroy(cardGlow.gameObject);
 				collected=true;
 			}
 			// Collection is saved only on a victory finish. A failed finish shows a message and
