@@ -115,7 +115,7 @@ public class CameraController : MonoBehaviour {
 		camera.nearClipPlane = 1;
 		camera.farClipPlane = 450;
 
-		camera.backgroundColor = IO.State.LoadTheme == 0 ? CarparkColor : ChannelColor;
+		camera.backgroundColor = IO.State.LoadTheme == (int)Theme.Track ? CarparkColor : ChannelColor;
 
 		automaticReverse = IO.Settings.AutoReverse == 1 ? true : false;
 		setYaw = reverse;

@@ -127,8 +127,8 @@ public class CarBehavior : MonoBehaviour {
 		if (driveAssistance.active) {
 			// A LoadTheme other than 0 or 1 leaves gears unset while active stays true.
 			switch (IO.State.LoadTheme) {
-				case 0: driveAssistance.useMode = DriveAssistance.UseMode.ProfileA; driveAssistance.gears = driveAssistance.gearProfileA; break;
-				case 1: driveAssistance.useMode = DriveAssistance.UseMode.ProfileB; driveAssistance.gears = driveAssistance.gearProfileB; break;
+				case (int)Theme.Track: driveAssistance.useMode = DriveAssistance.UseMode.ProfileA; driveAssistance.gears = driveAssistance.gearProfileA; break;
+				case (int)Theme.Country: driveAssistance.useMode = DriveAssistance.UseMode.ProfileB; driveAssistance.gears = driveAssistance.gearProfileB; break;
 			}
 		} else {
 			Debug.Log("DriveAssistance disabled.");

@@ -219,11 +219,11 @@ public class LevelController : MonoBehaviour {
 		// theme check
 		ThemeID=IO.State.LoadTheme;
 		int activeMissionIndex;
-		if(ThemeID==0){
+		if(ThemeID==(int)Theme.Track){
 			cTrack = Missions[LoadMissionID];
 			activeMissionIndex = LoadMissionID;
 			
-		}else if(ThemeID==1){
+		}else if(ThemeID==(int)Theme.Country){
 			int missionGroup = 0;
 			// In theme 1 each car owns two adjacent mission groups. Odd mission numbers (1, 3,
 			// ...) pick the first group and even ones the second. For example, car index 2 with
@@ -273,7 +273,7 @@ public class LevelController : MonoBehaviour {
 						  ? IO.Car[CarID].Theme[ThemeID].Mission[LoadMissionID].Lifes * 2
 						  : IO.Settings.Difficulty == 1
 							? IO.Car[CarID].Theme[ThemeID].Mission[LoadMissionID].Lifes
-				 			: ThemeID==0 ? 1 : IO.Car[CarID].Theme[ThemeID].Mission[LoadMissionID].Lifes / 2; // hell mode
+				 			: ThemeID==(int)Theme.Track ? 1 : IO.Car[CarID].Theme[ThemeID].Mission[LoadMissionID].Lifes / 2; // hell mode
 
 		// The HUD rumble compares lastLife against lifes, so both start equal to avoid a rumble on
 		// the first frame.
@@ -638,7 +638,7 @@ public class LevelController : MonoBehaviour {
 				// for the next load.
 				IO.State.LoadMission++;
 				showLoadOverlay();
-				if(IO.State.LoadTheme==0){
+				if(IO.State.LoadTheme==(int)Theme.Track){
 					Application.LoadLevel(Application.loadedLevel);
 					}else{
 					Application.LoadLevel(IO.State.getLoadString());
@@ -829,7 +829,7 @@ public class LevelController : MonoBehaviour {
 		// lives and 4 left, the result is rank 3.
 		int condLife = lifesByDifficulty;
 		int difficulty = IO.Settings.Difficulty;
-		if(ThemeID==0){
+		if(ThemeID==(int)Theme.Track){
 			switch(difficulty) {
 				
 			case 0:

@@ -1181,9 +1181,9 @@ public class MainMenuController : MonoBehaviour
 	
 	void refreshThemeState()
 	{
-		// The theme lock is checked for theme index 1, the one whose required stars appear in the
-		// lock text.
-		themeLockState = IO.State.themeLockState(csIndex-1, 1);
+		// The theme lock is checked for the Country theme (the channel), the one whose required stars
+		// appear in the lock text.
+		themeLockState = IO.State.themeLockState(csIndex-1, (int)Theme.Country);
 
 		if(themeLockState == true)
 		{

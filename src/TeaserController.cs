@@ -35,7 +35,7 @@ public class TeaserController : MonoBehaviour
 			IO.Settings.InputHud = 0; // NONE
 			IO.State.LoadCar = 1;
 			IO.State.LoadMission = 1;
-			IO.State.LoadTheme = 0;
+			IO.State.LoadTheme = (int)Theme.Track;
 			// Devices with 600 MB or less get low quality and the "sysLRAM" flag, which
 			// CarparkWorldLod reads to pick the smaller lightmaps.
 			if(SystemInfo.systemMemorySize <= 600) { // <- use LRAM
