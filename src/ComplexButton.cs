@@ -278,17 +278,17 @@ public class ComplexButton : MonoBehaviour
 
     IEnumerator fadeOut()
     {
-        // The number's alpha and the medal alpha e fade at 2 per second from their own start
+        // The number's alpha and the medals' alpha fade at 2 per second from their own start
         // points, so the medals (from 0.5) reach zero before the loop ends.
-        float a = num.material.color.a;
-        float e = 0.5f;
-        while (a > 0f)
+        float numberAlpha = num.material.color.a;
+        float medalAlpha = 0.5f;
+        while (numberAlpha > 0f)
         {
-            a -= Time.deltaTime * 2;
-            e -= Time.deltaTime * 2;
+            numberAlpha -= Time.deltaTime * 2;
+            medalAlpha -= Time.deltaTime * 2;
 
-            rBronze.color = rSilver.color = rGold.color = rDifficulty.color = rPerfect.color = new Color(0.5f, 0.5f, 0.5f, e);
-            num.material.color = new Color(num.material.color.r, num.material.color.g, num.material.color.b, a);
+            rBronze.color = rSilver.color = rGold.color = rDifficulty.color = rPerfect.color = new Color(0.5f, 0.5f, 0.5f, medalAlpha);
+            num.material.color = new Color(num.material.color.r, num.material.color.g, num.material.color.b, numberAlpha);
             yield return new WaitForEndOfFrame();
         }
         // Once the number's alpha reaches zero, everything is hidden and the medal tint goes back
